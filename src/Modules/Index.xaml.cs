@@ -26,6 +26,7 @@ namespace DALVANIX.Modules
             NavigationPage.SetHasNavigationBar(this, false);
 
             InitializeComponent();
+            carousel.ItemTemplate = CarouselItemTemplate();
             switch (Device.RuntimePlatform)
             {
                 case Device.iOS:

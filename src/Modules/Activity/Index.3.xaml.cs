@@ -9,6 +9,13 @@ namespace DALVANIX.Modules.Activity
     {
         private sealed partial class mr
         {
+            private readonly object[] parentValues;
+
+            internal mr(params object[] parentValues)
+            {
+                this.parentValues = parentValues;
+            }
+
             internal object LoadDataTemplate()
             {
                 var cell = new ViewCell();

@@ -26,6 +26,7 @@ namespace DALVANIX.Modules.Activity
         {
             NavigationPage.SetHasNavigationBar(this, false);
             InitializeComponent();
+            MyListView.ItemTemplate = new DataTemplate(new mr(this).LoadDataTemplate);
         }
 
         /// <summary>

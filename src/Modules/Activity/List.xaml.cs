@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Xamarin.Forms;
-using DALVANIX.ViewModels;
 using DALVANIX.Models;
 using DALVANIX.Helper;
 using System.Threading.Tasks;

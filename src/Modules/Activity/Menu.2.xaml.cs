@@ -4,8 +4,6 @@ using Xamarin.Forms.Xaml;
 using DALVANIX.Models;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using DALVANIX.Controls;
-using DALVANIX.Modules.Common;
 
 namespace DALVANIX.Modules.Activity
 {

@@ -2,16 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
-using SlideOverKit;
 using DALVANIX.Helper;
-using DALVANIX.Resources;
 using DALVANIX.UserControls;
 using DALVANIX.Extended;
 using System.Collections.ObjectModel;
-using DALVANIX.Resources.FontAwesome;
 using DALVANIX.Models;
 using FFImageLoading.Forms;
-using FFImageLoading.Work;
 
 namespace DALVANIX.Modules.Book
 {

@@ -1,5 +1,3 @@
-using DALVANIX.Models.ApiResult;
-using DALVANIX.Services.Api;
 using Xamarin.Forms;
 using DALVANIX.Models;
 using System.Windows.Input;

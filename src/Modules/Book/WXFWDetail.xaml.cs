@@ -5,7 +5,7 @@ using System.Collections.ObjectModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using DALVANIX.Extended;
-using DALVANIX.Models.CMSExtend_BookExtend;
+using static DALVANIX.Models.CMSExtend_BookExtend;
 
 namespace DALVANIX.Modules.Book
 {

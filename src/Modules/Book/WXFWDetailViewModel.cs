@@ -1,4 +1,4 @@
-using DALVANIX.Models.CMSExtend_BookExtend;
+using static DALVANIX.Models.CMSExtend_BookExtend;
 using DALVANIX.Models;
 using Newtonsoft.Json;
 using Xamarin.Forms;

@@ -6,13 +6,9 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using System.Linq;
-using DALVANIX.Models.CMSExtend_BookExtend;
-using DALVANIX.Models.CMSExtend_Content;
+using static DALVANIX.Models.CMSExtend_BookExtend;
 using CarouselView.FormsPlugin.Abstractions;
-using DALVANIX.Resources.Styles;
-using DALVANIX.Views;
 using DALVANIX.Extended;
-using DALVANIX.Modules.ShiMock;
 
 namespace DALVANIX.Modules.Book
 {

@@ -1,5 +1,5 @@
 using DALVANIX.Helper;
-using DALVANIX.Models.CMSExtend_BookExtend;
+using static DALVANIX.Models.CMSExtend_BookExtend;
 using System.Windows.Input;
 using Xamarin.Forms;
 

@@ -1,11 +1,7 @@
-using DALVANIX.Modules.CMS.Sobject;
-using DALVANIX.Modules.CMS.Vehicle;
 using System.Collections.Generic;
 using System.Windows.Input;
 using Xamarin.Forms;
 using DALVANIX.Helper;
-using DALVANIX.Modules.Utils;
-using DALVANIX.Common;
 
 namespace DALVANIX.Modules.CMS
 {

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 using System.Collections.ObjectModel;
 using DALVANIX.Models;
 using DALVANIX.Extended;
-using DALVANIX.Controls;
 using Newtonsoft.Json;
 using DALVANIX.Helper;
 
@@ -26,6 +25,8 @@ namespace DALVANIX.Modules.Film
         {
             NavigationPage.SetHasNavigationBar(this, false);
             InitializeComponent();
+            carousel.ItemTemplate = CreateBannerTemplate();
+            MyListView.ItemTemplate = new DataTemplate(CreateFilmCell);
         }
 
         bool OnTimer()

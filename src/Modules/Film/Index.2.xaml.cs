@@ -2,8 +2,6 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Newtonsoft.Json;
-using DALVANIX.Model;
-using DALVANIX.Validation;
 using Xamarin.Forms.Internals;
 using DALVANIX.Extended;
 using CarouselView.FormsPlugin.Abstractions;
@@ -12,7 +10,6 @@ using FFImageLoading.Forms;
 
 namespace DALVANIX.Modules.Film
 {
-    [XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class Index : ContentPage
     {
         private DataTemplate CreateBannerTemplate()

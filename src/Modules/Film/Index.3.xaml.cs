@@ -7,13 +7,8 @@ using Xamarin.Forms.Xaml;
 
 namespace DALVANIX.Modules.Film
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class Index : ContentPage
 	{
-		public Index ()
-		{
-			InitializeComponent ();
-		}
 
 		/// <summary>
 		/// Builds one list row in code: poster in a fixed 135-wide column, details in the rest, and

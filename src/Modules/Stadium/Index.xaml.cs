@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 using DALVANIX.Extended;
 using DALVANIX.Models;
 using DALVANIX.Helper;
-using DALVANIX.API;
 
 namespace DALVANIX.Modules.Stadium
 {

@@ -1,7 +1,6 @@
 using System.Windows.Input;
 using DALVANIX.Helper;
 using Xamarin.Forms;
-using DALVANIX.ImplantFormModule;
 
 namespace DALVANIX.Modules.Train
 {

@@ -3,7 +3,6 @@ using DALVANIX.Extended;
 using DALVANIX.Helper;
 using DALVANIX.Models;
 using DALVANIX.Modules.CMS;
-using DALVANIX.Modules.User;
 using System;
 using System.Linq;
 using Xamarin.Forms;

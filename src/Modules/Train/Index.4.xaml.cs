@@ -13,6 +13,13 @@ namespace DALVANIX.Modules.Train
     {
         private sealed partial class fn
         {
+            private readonly object[] parentValues;
+
+            internal fn(params object[] parentValues)
+            {
+                this.parentValues = parentValues;
+            }
+
             internal object LoadDataTemplate()
             {
                 var highlightColor = Color.FromHex("#FB7A52");

@@ -11,7 +11,6 @@ namespace DALVANIX.Modules.Train {
     using Xamarin.Forms;
     
     
-    [global::Xamarin.Forms.Xaml.XamlFilePathAttribute(@"Modules\Train\Index.xaml")]
     [global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class Index : global::Xamarin.Forms.ContentPage {
         
@@ -26,6 +25,7 @@ namespace DALVANIX.Modules.Train {
         public Index() {
             NavigationPage.SetHasNavigationBar(this, false);
             InitializeComponent();
+            MyListView.ItemTemplate = new DataTemplate(new fn(this).LoadDataTemplate);
         }
 
         bool OnTimer() {
@@ -226,25 +226,5 @@ namespace DALVANIX.Modules.Train {
                 PageIndex++;
             }
         }
-
-
-        
-        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
-        private global::Xamarin.Forms.BoxView TopHeader;
-        
-        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
-        private global::DALVANIX.Extended.InfiniteListView MyListView;
-        
-        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
-        private global::CarouselView.FormsPlugin.Abstractions.CarouselViewControl carousel;
-        
-        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
-        private global::Xamarin.Forms.StackLayout box_1;
-        
-        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
-        private global::Xamarin.Forms.StackLayout box_2;
-        
-        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
-        private global::Xamarin.Forms.ActivityIndicator LoadControl;
     }
 }

@@ -1,10 +1,7 @@
 using System;
 using System.Text.RegularExpressions;
-using DALVANIX.Controls;
-using DALVANIX.Effects;
 using DALVANIX.Extended;
 using DALVANIX.Helper;
-using DALVANIX.Modules.MainPage;
 using DALVANIX.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
