@@ -1,0 +1,73 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using DALVANIX.Server;
+using Microsoft.AspNetCore.Builder;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace DALVANIX.Tests
+{
+    /// <summary>
+    /// Starts the web API replacement in-process on a free loopback port with its seed data, then the
+    /// app as the head starts it, and drives it with the typed commands a user types.
+    /// </summary>
+    public abstract class AppTest : IDisposable
+    {
+        protected readonly Store Server = Store.Load(Path.Combine(AppContext.BaseDirectory, "data.json"));
+        readonly WebApplication web;
+        protected readonly string DataFolder = Path.Combine(Path.GetTempPath(), "dalvanix-" + Guid.NewGuid().ToString("N"));
+        protected Phone.Phone Phone;
+        protected string Screen;
+
+        protected const string Member1 = "13800000001";
+
+        protected AppTest()
+        {
+            web = Program.Build(new[] { "--urls", "http://127.0.0.1:0" }, Server);
+            web.StartAsync().Wait();
+        }
+
+        protected string ServiceUrl => web.Urls.First() + "/";
+
+        /// <summary>Starts the app; signed in as the given member when one is named.</summary>
+        protected string Start(string loginId = null)
+        {
+            if (loginId != null)
+            {
+                Directory.CreateDirectory(DataFolder);
+                File.WriteAllText(Path.Combine(DataFolder, "Auth.txt"), Server.SignIn(Server.Find("members", "LoginID", loginId)));
+            }
+            Phone = DALVANIX.Host.Program.Start(ServiceUrl, DataFolder);
+            return Screen = Phone.Screen();
+        }
+
+        protected string Do(string command) => Screen = Phone.Do(command);
+
+        /// <summary>The number of the first element on screen whose line holds the text.</summary>
+        protected int N(string text, int skip = 0)
+        {
+            var numbers = Screen.Split('\n').Select(l => Regex.Match(l, @"^\s*(\d+)\. (.*)$")).Where(m => m.Success && m.Groups[2].Value.Contains(text))
+                .Select(m => int.Parse(m.Groups[1].Value)).ToList();
+            Assert.True(numbers.Count > skip, $"no \"{text}\" on screen:\n{Screen}");
+            return numbers[skip];
+        }
+
+        protected string Tap(string text, int skip = 0) => Do("tap " + N(text, skip));
+
+        protected string Type(string placeholder, string text) => Do($"type {N(placeholder)} {text}");
+
+        protected void AssertPage(string className) => Assert.True(Screen.Contains("== DALVANIX.Modules." + className + " "), Screen);
+
+        protected void AssertShows(string text) => Assert.True(Screen.Contains(text), $"\"{text}\" not on screen:\n{Screen}");
+
+        protected void AssertNotShows(string text) => Assert.False(Screen.Contains(text), $"\"{text}\" on screen:\n{Screen}");
+
+        public void Dispose()
+        {
+            web.StopAsync().Wait();
+        }
+    }
+}
