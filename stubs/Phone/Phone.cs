@@ -60,15 +60,21 @@ namespace Phone
                     nav.PoppedToRoot += (s, e) => Changed(nav, null, nav.CurrentPage);
                 }
                 phone.app.SendStart();
+                IsPlatformEnabled.SetValue(phone.app.MainPage, true);
+                Changed(null, null, phone.app.MainPage is NavigationPage root ? root.CurrentPage : phone.app.MainPage);
                 phone.app.MainPage.SendAppearing();
             });
             phone.WaitIdle();
             return phone;
         }
 
+        static readonly PropertyInfo IsPlatformEnabled = typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+
+        /// <summary>A page on the stack is on the platform, as a renderer would mark it: its alerts show.</summary>
         static void Changed(NavigationPage nav, Page gone, Page shown)
         {
             gone?.SendDisappearing();
+            if (shown != null) IsPlatformEnabled.SetValue(shown, true);
             shown?.SendAppearing();
         }
 

@@ -69,6 +69,7 @@ namespace DALVANIX.Server
                 if (string.IsNullOrEmpty(phone)) return Msg("手机号码不能为空", 400);
                 var code = Random.Shared.Next(100000, 1000000).ToString();
                 lock (store.Lock) store.SmsCodes[phone] = code;
+                Console.WriteLine($"SMS to {phone}: {code}");
                 return Msg(code);
             });
             api.MapGet("/GetLastVersion", () => Msg(store.LastVersion));
