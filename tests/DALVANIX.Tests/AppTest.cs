@@ -46,11 +46,12 @@ namespace DALVANIX.Tests
 
         protected string Do(string command) => Screen = Phone.Do(command);
 
-        /// <summary>The number of the first element on screen whose line holds the text.</summary>
+        /// <summary>The number of the first element on screen that is the text, else whose line holds it.</summary>
         protected int N(string text, int skip = 0)
         {
-            var numbers = Screen.Split('\n').Select(l => Regex.Match(l, @"^\s*(\d+)\. (.*)$")).Where(m => m.Success && m.Groups[2].Value.Contains(text))
-                .Select(m => int.Parse(m.Groups[1].Value)).ToList();
+            var lines = Screen.Split('\n').Select(l => Regex.Match(l.TrimEnd('\r'), @"^\s*(\d+)\. (.*)$")).Where(m => m.Success).ToList();
+            var exact = lines.Where(m => m.Groups[2].Value == text).ToList();
+            var numbers = (exact.Count > 0 ? exact : lines.Where(m => m.Groups[2].Value.Contains(text))).Select(m => int.Parse(m.Groups[1].Value)).ToList();
             Assert.True(numbers.Count > skip, $"no \"{text}\" on screen:\n{Screen}");
             return numbers[skip];
         }
