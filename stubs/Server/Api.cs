@@ -470,8 +470,11 @@ namespace DALVANIX.Server
             api.MapGet("/" + path, (HttpRequest r) =>
             {
                 lock (store.Lock)
-                    return List(Paged(r, store[collection].Where(item => filters.All(f => Match(item, f.field, Q(r, f.query))))
-                        .OrderByDescending(item => Text(item, dateField))));
+                {
+                    // Upcoming things come soonest first; published things newest first.
+                    var items = store[collection].Where(item => filters.All(f => Match(item, f.field, Q(r, f.query))));
+                    return List(Paged(r, dateField.Contains("Begin") ? items.OrderBy(item => Text(item, dateField)) : items.OrderByDescending(item => Text(item, dateField))));
+                }
             });
         }
 

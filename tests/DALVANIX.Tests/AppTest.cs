@@ -49,6 +49,7 @@ namespace DALVANIX.Tests
         /// <summary>The number of the first element on screen that is the text, else whose line holds it.</summary>
         protected int N(string text, int skip = 0)
         {
+            Await(() => Screen.Contains(text));
             var lines = Screen.Split('\n').Select(l => Regex.Match(l.TrimEnd('\r'), @"^\s*(\d+)\. (.*)$")).Where(m => m.Success).ToList();
             var exact = lines.Where(m => m.Groups[2].Value == text).ToList();
             var numbers = (exact.Count > 0 ? exact : lines.Where(m => m.Groups[2].Value.Contains(text))).Select(m => int.Parse(m.Groups[1].Value)).ToList();
@@ -60,9 +61,30 @@ namespace DALVANIX.Tests
 
         protected string Type(string placeholder, string text) => Do($"type {N(placeholder)} {text}");
 
-        protected void AssertPage(string className) => Assert.True(Screen.Contains("== DALVANIX.Modules." + className + " "), Screen);
+        protected void AssertPage(string className)
+        {
+            Await(() => Screen.Contains("== DALVANIX.Modules." + className + " "));
+            Assert.True(Screen.Contains("== DALVANIX.Modules." + className + " "), Screen);
+        }
 
-        protected void AssertShows(string text) => Assert.True(Screen.Contains(text), $"\"{text}\" not on screen:\n{Screen}");
+        /// <summary>Removes the saved sign-in, so the next start is signed out.</summary>
+        protected void ForgetSignIn() => File.Delete(Path.Combine(DataFolder, "Auth.txt"));
+
+        protected void AssertShows(string text)
+        {
+            Await(() => Screen.Contains(text));
+            Assert.True(Screen.Contains(text), $"\"{text}\" not on screen:\n{Screen}");
+        }
+
+        /// <summary>A slow machine may still be loading: the screen is read again for a while until the condition holds.</summary>
+        void Await(Func<bool> condition)
+        {
+            for (int i = 0; i < 50 && !condition(); i++)
+            {
+                System.Threading.Thread.Sleep(200);
+                Screen = Screen.Substring(0, Screen.IndexOf("== ")) + Phone.Screen();
+            }
+        }
 
         protected void AssertNotShows(string text) => Assert.False(Screen.Contains(text), $"\"{text}\" on screen:\n{Screen}");
 

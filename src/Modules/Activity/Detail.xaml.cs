@@ -279,7 +279,7 @@ namespace DALVANIX.Modules.Activity
                         }
                         else if (returnMessage.Message == "-2")
                         {
-                            DependencyService.Get<IToast>().ShortAlert("注意：该培训预约人数已满，无法继续预约！");
+                            DependencyService.Get<IToast>().ShortAlert("注意：该活动预约人数已满，无法继续预约！");
                         }
                         else if (returnMessage.Message == "-3")
                         {
