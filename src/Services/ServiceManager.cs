@@ -392,7 +392,7 @@ namespace DALVANIX.Services
 
         public Task<ObservableCollection<CMS_Content>> SearchInformationList(int PageSize, int Page)
         {
-            return soapService.SearchDossierList(PageSize, Page);
+            return soapService.SearchInformationList(PageSize, Page);
         }
 
         /// <summary>

@@ -40,6 +40,9 @@ namespace Phone
 
         public static Phone Start(Func<Application> createApp)
         {
+            // Callers wait for the app by blocking; enough pool threads keep the app's own delays,
+            // timers and web replies on time meanwhile.
+            ThreadPool.SetMinThreads(32, 32);
             var phone = new Phone();
             Current = phone;
             Device.PlatformServices = new PlatformServices(phone.main);
@@ -171,15 +174,16 @@ namespace Phone
         /// <summary>Waits until no main-thread work and no web call has run for QuietTime.</summary>
         public void WaitIdle()
         {
-            var limit = DateTime.UtcNow.AddSeconds(30);
-            while (DateTime.UtcNow < limit)
+            // The monotonic clock, which the app's own delays and timers run on too.
+            var limit = Environment.TickCount64 + 30000;
+            while (Environment.TickCount64 < limit)
             {
-                if (main.Pending == 0 && HttpWatch.InFlight == 0 && DateTime.UtcNow - Last() >= QuietTime) return;
+                if (main.Pending == 0 && HttpWatch.InFlight == 0 && Environment.TickCount64 - Last() >= QuietTime.TotalMilliseconds) return;
                 Thread.Sleep(25);
             }
         }
 
-        DateTime Last() => main.LastActivity > HttpWatch.LastActivity ? main.LastActivity : HttpWatch.LastActivity;
+        long Last() => Math.Max(main.LastActivity, HttpWatch.LastActivity);
 
         /// <summary>The text screen: the page's class and title, then its visible elements, numbered.</summary>
         public string Screen()

@@ -22,7 +22,7 @@ namespace Phone
         readonly BlockingCollection<(Action action, bool quiet)> queue = new BlockingCollection<(Action, bool)>();
         readonly Thread thread;
         int pending;
-        public DateTime LastActivity = DateTime.UtcNow;
+        public long LastActivity = Environment.TickCount64;
 
         public MainThread()
         {
@@ -46,8 +46,9 @@ namespace Phone
                 catch (Exception ex)
                 {
                     Console.Error.WriteLine("main thread: " + ex);
+                    Phone.Current?.Show("error: " + ex.GetType().Name + ": " + ex.Message);
                 }
-                if (!quiet) LastActivity = DateTime.UtcNow;
+                if (!quiet) LastActivity = Environment.TickCount64;
                 Interlocked.Decrement(ref pending);
             }
         }
@@ -55,7 +56,7 @@ namespace Phone
         public void Queue(Action action, bool quiet = false)
         {
             Interlocked.Increment(ref pending);
-            if (!quiet) LastActivity = DateTime.UtcNow;
+            if (!quiet) LastActivity = Environment.TickCount64;
             queue.Add((action, quiet));
         }
 
@@ -88,7 +89,7 @@ namespace Phone
     static class HttpWatch
     {
         static int inFlight;
-        public static DateTime LastActivity = DateTime.UtcNow;
+        public static long LastActivity = Environment.TickCount64;
         public static int InFlight => Volatile.Read(ref inFlight);
 
         public static void Start(MainThread main)
@@ -100,7 +101,7 @@ namespace Phone
                 {
                     if (pair.Key == "System.Net.Http.HttpRequestOut.Start") Interlocked.Increment(ref inFlight);
                     if (pair.Key == "System.Net.Http.HttpRequestOut.Stop") Interlocked.Decrement(ref inFlight);
-                    LastActivity = DateTime.UtcNow;
+                    LastActivity = Environment.TickCount64;
                 }), (name, a, b) => name.StartsWith("System.Net.Http.HttpRequestOut"));
             }));
         }

@@ -192,7 +192,14 @@ namespace DALVANIX.Server
                     if (store["orders"].Any(o => Text(o, "MemberID") == memberId && Text(o, "InstanceObject") == b.Get("id")
                         && Text(o, "OrderTitle") == b.Get("OrderTitle") && Text(o, "OrderState") != "已取消")) return Msg("-3");
                     int limit = Number(record, "LimitNum"), joined = Number(record, "JoinNum");
-                    if (limit > 0 && joined >= limit) return Msg("-2");
+                    // Books are lent by post: "-2" is a missing mailing address, "-5" a missing ID card
+                    // (Book) or reader card (Book2). Elsewhere "-2" is a full house.
+                    if (b.Get("module").StartsWith("Book"))
+                    {
+                        if (string.IsNullOrEmpty(Text(member, "MemberAddress"))) return Msg("-2");
+                        if (string.IsNullOrEmpty(Text(member, b.Get("module") == "Book" ? "MemberCardID" : "MemberBookID"))) return Msg("-5");
+                    }
+                    else if (limit > 0 && joined >= limit) return Msg("-2");
                     if (record["JoinNum"] != null || limit > 0) record["JoinNum"] = joined + 1;
                     store["orders"].Add(new JsonObject
                     {

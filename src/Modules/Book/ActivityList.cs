@@ -191,9 +191,8 @@ namespace DALVANIX.Modules.Book
                 else
                 {
                     LoadControl.IsRunning = true;
-                    // This requests the page at the current PageIndex. PageIndex is advanced only
-                    // after a non-empty result.
-                    ObservableCollection<CMSExtend_Activity> lists = await App.ServiceManager.SearchActivityList(CategoryID, Type, Area, State, Sort, PageSize, PageIndex);
+                    // PageIndex is advanced only after a non-empty result.
+                    ObservableCollection<CMSExtend_Activity> lists = await App.ServiceManager.SearchActivityList(CategoryID, Type, Area, State, Sort, PageSize, PageIndex + 1);
 
                     if (lists.Count > 0)
                     {

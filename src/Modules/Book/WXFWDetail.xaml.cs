@@ -185,7 +185,7 @@ namespace DALVANIX.Modules.Book
                 LoadControl.IsRunning = true;
                 // The borrowing request names the book by category name plus barcode in one text
                 // field.
-                var _message = await App.ServiceManager.Order(App.Token, "Book2", "YOUR-LIBRARY-ID", CategoryID, CategoryName +"(条形码:"+ entity.barcode + ")","","","");
+                var _message = await App.ServiceManager.Order(App.Token, "Book2", "21cb1815-0f7b-428b-84c9-ae2eec533d13", CategoryID, CategoryName +"(条形码:"+ entity.barcode + ")","","","");
                 LoadControl.IsRunning = false;
                 if (_message.IsSuccess)
                 {

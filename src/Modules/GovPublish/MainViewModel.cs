@@ -64,6 +64,15 @@ namespace DALVANIX.Modules.GovPublish
             });
             #endregion
 
+            BannerCommand = new Command(parameter =>
+            {
+                SplashModel item = parameter as SplashModel;
+                if (!string.IsNullOrWhiteSpace(item.HyperLink) || !string.IsNullOrWhiteSpace(item.Introduce))
+                {
+                    page.Navigation.PushAsync(new WebView(item.Title, item.HyperLink, item.Introduce));
+                }
+            });
+
             #region 点击命令
             DetailCommand = new Command(parameter =>
             {

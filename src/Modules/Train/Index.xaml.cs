@@ -170,7 +170,7 @@ namespace DALVANIX.Modules.Train {
                 if (TrainList.Count >= PageIndex * PageSize) {
                     LoadControl.IsRunning = true;
                     var pageIndex = PageIndex + 1;
-                    var newItems = await App.ServiceManager.SearchTrainList("", "", "", PageSize, pageIndex);
+                    var newItems = await App.ServiceManager.SearchTrainList("", "", "报名中", PageSize, pageIndex);
                     if (newItems.Count > 0) {
                         foreach (var item in newItems) {
                             var stateStr = "";
