@@ -224,12 +224,7 @@ namespace DALVANIX.Tests
             Tap("电影1");
             AssertPage("Film.Detail");
             AssertShows("电影1的剧情介绍");
-            Tap("<赞0>");
-            AssertShows("<赞1>");
-            Tap("<踩0>");
-            AssertShows("<踩1>");
-            Tap("<我要收藏>");
-            AssertShows("toast: 收藏成功！");
+            LikeDislikeAndCollect();
             Tap("[我要预约]");
             Do("ok");
             AssertShows("toast: 预约成功！");

@@ -67,6 +67,17 @@ namespace DALVANIX.Tests
             Assert.True(Screen.Contains("== DALVANIX.Modules." + className + " "), Screen);
         }
 
+        /// <summary>On a detail page: like, dislike and collect, each counted at once.</summary>
+        protected void LikeDislikeAndCollect()
+        {
+            Tap("<赞0>");
+            AssertShows("<赞1>");
+            Tap("<踩0>");
+            AssertShows("<踩1>");
+            Tap("<我要收藏>");
+            AssertShows("toast: 收藏成功！");
+        }
+
         /// <summary>Removes the saved sign-in, so the next start is signed out.</summary>
         protected void ForgetSignIn() => File.Delete(Path.Combine(DataFolder, "Auth.txt"));
 

@@ -115,12 +115,7 @@ namespace DALVANIX.Tests
         {
             OpenTrainHome(Member1);
             Tap("培训讲座课程1");
-            Tap("<赞0>");
-            AssertShows("<赞1>");
-            Tap("<踩0>");
-            AssertShows("<踩1>");
-            Tap("<我要收藏>");
-            AssertShows("toast: 收藏成功！");
+            LikeDislikeAndCollect();
             Tap("[我要报名]");
             AssertShows("alert: 操作提示 / 您确定进行报名操作吗？");
             Do("ok");
@@ -214,12 +209,7 @@ namespace DALVANIX.Tests
             Tap("新书1");
             AssertPage("Book.Detail");
             AssertShows("新书1的内容介绍");
-            Tap("<赞0>");
-            AssertShows("<赞1>");
-            Tap("<踩0>");
-            AssertShows("<踩1>");
-            Tap("<我要收藏>");
-            AssertShows("toast: 收藏成功！");
+            LikeDislikeAndCollect();
             Tap("[我要借用]");
             Do("ok");
             AssertShows("toast: 预约成功！");
