@@ -58,13 +58,13 @@ namespace Phone
                 phone.app = createApp();
                 if (phone.app.MainPage is NavigationPage nav)
                 {
-                    nav.Pushed += (s, e) => Changed(nav, nav.Navigation.NavigationStack.Reverse().Skip(1).FirstOrDefault(), e.Page);
-                    nav.Popped += (s, e) => Changed(nav, e.Page, nav.CurrentPage);
-                    nav.PoppedToRoot += (s, e) => Changed(nav, null, nav.CurrentPage);
+                    nav.Pushed += (s, e) => Changed(nav.Navigation.NavigationStack.Reverse().Skip(1).FirstOrDefault(), e.Page);
+                    nav.Popped += (s, e) => Changed(e.Page, nav.CurrentPage);
+                    nav.PoppedToRoot += (s, e) => Changed(null, nav.CurrentPage);
                 }
                 phone.app.SendStart();
                 IsPlatformEnabled.SetValue(phone.app.MainPage, true);
-                Changed(null, null, phone.app.MainPage is NavigationPage root ? root.CurrentPage : phone.app.MainPage);
+                Changed(null, phone.app.MainPage is NavigationPage root ? root.CurrentPage : phone.app.MainPage);
                 phone.app.MainPage.SendAppearing();
             });
             phone.WaitIdle();
@@ -74,7 +74,7 @@ namespace Phone
         static readonly PropertyInfo IsPlatformEnabled = typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 
         /// <summary>A page on the stack is on the platform, as a renderer would mark it: its alerts show.</summary>
-        static void Changed(NavigationPage nav, Page gone, Page shown)
+        static void Changed(Page gone, Page shown)
         {
             gone?.SendDisappearing();
             if (shown != null) IsPlatformEnabled.SetValue(shown, true);
@@ -220,6 +220,9 @@ namespace Phone
             return taps.Count;
         }
 
+        void AddButton(List<string> lines, string indent, Button button) =>
+            Add(lines, indent, $"[{button.Text}]" + (button.IsEnabled ? "" : " (disabled)"), button.IsEnabled ? button.SendClicked : (Action)null);
+
         static TapGestureRecognizer TapOf(View view) => view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
 
         static Action Tapper(View view, TapGestureRecognizer tap) => () => tap.SendTapped(view);
@@ -240,7 +243,7 @@ namespace Phone
                     Add(lines, indent, tap != null ? $"<{text}>" : text, tap == null ? null : Tapper(label, tap));
                     return;
                 case Button button:
-                    Add(lines, indent, $"[{button.Text}]" + (button.IsEnabled ? "" : " (disabled)"), button.IsEnabled ? button.SendClicked : (Action)null);
+                    AddButton(lines, indent, button);
                     return;
                 case Entry entry:
                     Add(lines, indent, $"{entry.Placeholder}: " + (entry.IsPassword ? new string('*', (entry.Text ?? "").Length) : entry.Text),
@@ -328,7 +331,7 @@ namespace Phone
             foreach (var child in Children(element))
             {
                 if (child is VisualElement ve && !ve.IsVisible) continue;
-                if (child is Button button) Add(lines, indent, $"[{button.Text}]" + (button.IsEnabled ? "" : " (disabled)"), button.IsEnabled ? button.SendClicked : (Action)null);
+                if (child is Button button) AddButton(lines, indent, button);
                 else if (child is View v && TapOf(v) is TapGestureRecognizer tap)
                 {
                     var texts = new List<string>();
