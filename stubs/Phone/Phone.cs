@@ -253,7 +253,7 @@ namespace Phone
                     Add(lines, indent, $"{editor.Placeholder}: {editor.Text}", type: s => editor.Text = s);
                     return;
                 case Picker picker:
-                    Add(lines, indent, $"{picker.Title}: {picker.SelectedItem}" + " {" + string.Join("|", picker.Items) + "}",
+                    Add(lines, indent, $"{picker.Title}: {(picker.SelectedIndex >= 0 ? picker.Items[picker.SelectedIndex] : "")}" + " {" + string.Join("|", picker.Items) + "}",
                         type: s => picker.SelectedIndex = picker.Items.IndexOf(s));
                     return;
                 case WebView web:

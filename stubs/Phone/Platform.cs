@@ -88,12 +88,14 @@ namespace Phone
     /// <summary>Counts the web calls under way, so the phone knows when the app is idle.</summary>
     static class HttpWatch
     {
-        static int inFlight;
+        static int inFlight, started;
         public static long LastActivity = Environment.TickCount64;
         public static int InFlight => Volatile.Read(ref inFlight);
 
+        /// <summary>Subscribes once per process, however many phones start: each web call counts once.</summary>
         public static void Start(MainThread main)
         {
+            if (Interlocked.Exchange(ref started, 1) == 1) return;
             DiagnosticListener.AllListeners.Subscribe(new Observer<DiagnosticListener>(listener =>
             {
                 if (listener.Name != "HttpHandlerDiagnosticListener") return;
@@ -129,7 +131,8 @@ namespace Phone
 
         public string RuntimePlatform => Device.Android;
 
-        public void BeginInvokeOnMainThread(Action action) => main.Queue(action);
+        /// <summary>Queues on the asking app's own main thread, so an earlier app's timers never keep this one busy.</summary>
+        public void BeginInvokeOnMainThread(Action action) => (SynchronizationContext.Current as MainThread ?? main).Queue(action);
 
         public Ticker CreateTicker() => new PhoneTicker();
 
