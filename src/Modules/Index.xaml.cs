@@ -151,10 +151,10 @@ namespace DALVANIX.Modules
         protected async override void OnAppearing()
         {
             base.OnAppearing();
-            // The list is fetched only while RecommendModelList is null, so coming back from a
-            // detail page keeps the loaded list. A failed fetch leaves it null and is retried on
-            // the next appearance.
-            if (RecommendModelList == null)
+            // The list is fetched only while RecommendModelList is null or empty, so coming back
+            // from a detail page keeps the loaded list. A failed fetch leaves it empty and is
+            // retried on the next appearance.
+            if (RecommendModelList == null || RecommendModelList.Count == 0)
             {
                 // LoadData runs on the main thread after a 300 ms delay, because it sets controls
                 // and the list's ItemsSource, which must happen on the UI thread.
@@ -182,11 +182,11 @@ namespace DALVANIX.Modules
         public void RefreshData(object sender, EventArgs e)
         {
 
-            // A pull-to-refresh rebuilds only the view model. The recommended list is not reloaded
-            // here.
+            // A pull-to-refresh rebuilds the view model and reloads the recommended list.
             _vm = new IndexViewModel(this);
             this.BindingContext = _vm;
             MyListView.IsRefreshing = false;
+            LoadData();
         }
 
         public void LastAppear(object sender, ItemVisibilityEventArgs e)

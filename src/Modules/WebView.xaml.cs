@@ -24,7 +24,7 @@ namespace DALVANIX.Modules
             BindingContext = new WebViewViewModel(this);
 
             lbl_title.Text = Title;
-            if (string.IsNullOrWhiteSpace(HyperLink))
+            if (string.IsNullOrWhiteSpace(HyperLink) || !string.IsNullOrWhiteSpace(Content))
             {
                 HtmlWebViewSource htmlWebViewSource = new HtmlWebViewSource();
                 htmlWebViewSource.Html = Content;

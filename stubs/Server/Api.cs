@@ -132,6 +132,8 @@ namespace DALVANIX.Server
                     if (member == null) return Msg("请先登录", 401);
                     foreach (var key in new[] { "MemberAddress", "MemberCardID", "MemberName", "MemberSex", "MemberSign" }) member[key] = b.Get(key);
                     member["MemberAge"] = int.TryParse(b.Get("MemberAge"), out var age) ? age : 0;
+                    // 基本资料's 真实姓名 is the name the member centre shows.
+                    member["MemberRealName"] = b.Get("MemberName");
                     return Msg("修改成功");
                 }
             });
@@ -224,8 +226,7 @@ namespace DALVANIX.Server
                     if (Text(order, "OrderState") == "已取消") return Msg("-1");
                     if (Text(order, "OrderState") != "未处理") return Msg("-2");
                     order["OrderState"] = "已取消";
-                    if (Modules.Values.FirstOrDefault(m => m.TableObject == Text(order, "TableObject")) is Module module
-                        && store.Find(module.Collection, module.Id, Text(order, "InstanceObject")) is JsonObject record && Number(record, "JoinNum") > 0)
+                    if (Record(store, Text(order, "TableObject"), Text(order, "InstanceObject")) is JsonObject record && Number(record, "JoinNum") > 0)
                         record["JoinNum"] = Number(record, "JoinNum") - 1;
                     return Msg("1");
                 }
@@ -247,6 +248,8 @@ namespace DALVANIX.Server
                         ["CommentUserID"] = Text(member, "MemberID"), ["CommentUserName"] = Text(member, "MemberName"),
                         ["CommentUserPhoto"] = Text(member, "MemberPhoto"), ["CommentDate"] = Now(), ["CommentState"] = "正常",
                     });
+                    if (Record(store, b.Get("TableObject"), b.Get("InstanceObject")) is JsonObject record)
+                        record["CommentNum"] = Number(record, "CommentNum") + 1;
                     return Msg("评论成功");
                 }
             });
@@ -518,6 +521,10 @@ namespace DALVANIX.Server
                 return Msg("1");
             }
         }
+
+        /// <summary>The record that a table name and an id point at.</summary>
+        static JsonObject Record(Store store, string table, string id) =>
+            Modules.Values.FirstOrDefault(m => m.TableObject == table) is Module module ? store.Find(module.Collection, module.Id, id) : null;
 
         static IResult Mine(Store store, HttpRequest r, string collection)
         {

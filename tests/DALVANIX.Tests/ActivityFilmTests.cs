@@ -140,7 +140,7 @@ namespace DALVANIX.Tests
         public void ActivityCommentsListAndPost()
         {
             OpenActivityDetail(Member1);
-            Tap("<评论0>");
+            Tap("<评论2>");
             AssertPage("CMS.Comment");
             AssertShows("活动很精彩");
             AssertShows("感谢参与");
@@ -148,19 +148,23 @@ namespace DALVANIX.Tests
             Tap("[评论]");
             AssertShows("toast: 评论成功，待管理员审核通过后显示！");
             Assert.Contains(Server["comments"], c => c["CommentContent"].ToString() == "很好的活动" && c["InstanceObject"].ToString() == Activity1);
+            Do("back");
+            Do("back");
+            Tap("品牌活动活动1");
+            AssertShows("<评论3>");
         }
 
         [Fact]
         public void CommentRefusedWhenSignedOutOrBlank()
         {
             OpenActivityDetail();
-            Tap("<评论0>");
+            Tap("<评论2>");
             Type("想评论点什么？", "匿名评论");
             Tap("[评论]");
             AssertShows("toast: 您还未登录！");
 
             OpenActivityDetail(Member1);
-            Tap("<评论0>");
+            Tap("<评论2>");
             Tap("[评论]");
             AssertShows("toast: 评论内容不能为空！");
             Assert.Equal(2, Server["comments"].Count);

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using DALVANIX.Server;
 using Microsoft.AspNetCore.Builder;
@@ -76,6 +77,17 @@ namespace DALVANIX.Tests
             AssertShows("<踩1>");
             Tap("<我要收藏>");
             AssertShows("toast: 收藏成功！");
+        }
+
+        /// <summary>Adds n copies of the collection's first item, each changed by the action.</summary>
+        protected static void AddCopies(JsonArray items, int n, Action<JsonObject, int> change)
+        {
+            for (int i = 0; i < n; i++)
+            {
+                var item = (JsonObject)items[0].DeepClone();
+                change(item, i);
+                items.Add(item);
+            }
         }
 
         /// <summary>Removes the saved sign-in, so the next start is signed out.</summary>

@@ -166,7 +166,7 @@ namespace DALVANIX.Tests
             AssertShows("list (3 rows)");
             Tap("会员作品2");
             AssertPage("Works.Detail");
-            AssertShows("upload/works/2.jpg");
+            AssertShows("web: 会员作品2的正文");
         }
 
         [Fact]

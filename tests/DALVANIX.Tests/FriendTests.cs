@@ -66,6 +66,12 @@ namespace DALVANIX.Tests
             OpenFriends();
             Tap("<添加好友>");
             AssertPage("UserCenter.SearchFriend");
+            AddCopies(Server["members"], 17, (member, i) => { member["MemberID"] = "extra-" + i; member["LoginID"] = "1390000" + i.ToString("D4"); });
+            Type("请输入对方手机号码", "13");
+            Tap("[查 询]");
+            AssertShows("list (22 rows)");
+            Do("more");
+            AssertShows("list (22 rows)");
             Type("请输入对方手机号码", "13800000005");
             Tap("[查 询]");
             AssertShows("孙丽 | 手机号码： | 13800000005");

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Threading;
 using Xunit;
 
@@ -21,6 +22,7 @@ namespace DALVANIX.Tests
         [Fact]
         public void TheBannerAdvancesAndOpensItsPage()
         {
+            Server["banners"][1]["HyperLink"] = "https://www.org-site.example/news/2.html";
             Start();
             AssertShows("carousel 1/2");
             Thread.Sleep(3500);
@@ -51,10 +53,15 @@ namespace DALVANIX.Tests
         [Fact]
         public void AnEmptyRecommendedListShowsNoRows()
         {
+            var recommends = Server["recommends"].Select(r => r.DeepClone()).ToList();
             Server["recommends"].Clear();
             Start();
             AssertShows("list (0 rows)");
             AssertShows("carousel 1/2");
+            foreach (var r in recommends) Server["recommends"].Add(r);
+            Tap("<文化活动>");
+            Do("back");
+            AssertShows("list (3 rows)");
         }
 
         [Fact]
@@ -134,9 +141,10 @@ namespace DALVANIX.Tests
         {
             Start();
             Server["banners"][0]["BannerImage"] = "upload/banner/new.jpg";
+            Server["recommends"].RemoveAt(0);
             Do("refresh");
             AssertShows("upload/banner/new.jpg");
-            AssertShows("list (3 rows)");
+            AssertShows("list (2 rows)");
         }
     }
 }

@@ -57,6 +57,8 @@ namespace DALVANIX.Tests
             Assert.Equal("张明明", member["MemberName"].ToString());
             Assert.Equal("房山区良乡", member["MemberAddress"].ToString());
             Assert.Equal("女", member["MemberSex"].ToString());
+            AssertPage("UserCenter.Index");
+            AssertShows("张明明");
         }
 
         [Fact]
@@ -92,23 +94,25 @@ namespace DALVANIX.Tests
         [Fact]
         public void MyOrdersPageToTheLastPage()
         {
-            var orders = Server["orders"];
-            for (int i = 0; i < 20; i++)
+            AddCopies(Server["orders"], 20, (order, i) =>
             {
-                var order = (JsonObject)orders[0].DeepClone();
                 order["OrderID"] = "extra-" + i;
                 order["OrderTitle"] = "额外预约" + i;
                 order["CreateDate"] = "2026-10-01T10:00:00";
-                orders.Add(order);
-            }
+            });
             Start(Member1);
             Tap("<预约>");
             AssertShows("list (20 rows)");
             Do("more");
             AssertShows("list (22 rows)");
+            N("[查看验证码]", 20);
             Do("more");
             AssertShows("toast: 没有更多数据");
             AssertShows("list (22 rows)");
+            AddCopies(Server["orders"], 1, (order, i) => { order["OrderTitle"] = "新预约"; order["CreateDate"] = "2026-12-01T10:00:00"; });
+            Do("refresh");
+            AssertShows("新预约");
+            AssertShows("list (20 rows)");
         }
 
         [Fact]
@@ -131,6 +135,7 @@ namespace DALVANIX.Tests
             Tap("<我的消息>");
             AssertShows("list (2 rows)");
             AssertShows("您预约的活动已通过审核");
+            AssertShows("您获得了10积分");
             AssertNotShows("好啊，一起去");
         }
     }

@@ -129,6 +129,10 @@ namespace DALVANIX.Tests
             Tap("[评论]");
             AssertShows("toast: 评论成功，待管理员审核通过后显示！");
             Assert.Equal(1, (int)Server.Find("trains", "TrainID", "abababab-0000-4000-8000-000000000001")["JoinNum"]);
+            Do("back");
+            Do("back");
+            Tap("培训讲座课程1");
+            AssertShows("<评论1>");
         }
 
         [Fact]
@@ -240,15 +244,22 @@ namespace DALVANIX.Tests
             Start(Member1);
             Tap("<图书查询>");
             AssertPage("Book.WXFWList");
+            AssertShows("查询方式: 任意词 {");
             Do($"type {N("{任意词|")} 著者");
             Type("请输入关键字", "罗贯中");
+            Do("refresh");
+            AssertShows("查询方式: 著者 {");
             Tap("[查 询]");
             AssertShows("list (1 rows)");
             AssertShows("三国演义");
+            AddCopies(Server.Find("catalogue", "doc_number", "000000002")["holdings"].AsArray(), 18, (copy, i) => copy["barcode"] = "B" + i);
             Tap("三国演义");
             AssertPage("Book.WXFWDetail");
             AssertShows("A000021");
             AssertShows("A000022");
+            AssertShows("list (20 rows)");
+            Do("more");
+            AssertShows("list (20 rows)");
             Tap("[借用]");
             AssertShows("alert: 操作提示 / 您确定进行借阅操作吗？");
             Do("ok");

@@ -205,7 +205,7 @@ namespace DALVANIX.Modules.Train
         }
         private async void Comment()
         {
-            await Navigation.PushAsync(new Comment(TrainEntity.CategoryID, "培训创研", "CMSExtend_Activity", TrainEntity.TrainID, TrainEntity.TrainTitle));
+            await Navigation.PushAsync(new Comment(TrainEntity.CategoryID, "培训创研", "CMSExtend_Train", TrainEntity.TrainID, TrainEntity.TrainTitle));
         }
 
         private async void Order()

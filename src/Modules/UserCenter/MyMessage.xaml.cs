@@ -49,7 +49,7 @@ namespace DALVANIX.Modules.UserCenter
                     var str = mesage.MessageContent.Split('[')[1].Split(']')[0].ToString();
                     if(str != "")
                     {
-                        MessageContent = mesage.MessageContent.Replace(str, "");
+                        MessageContent = mesage.MessageContent.Replace("[" + str + "]", "");
                     }
                     MessageContent = MessageContent.Replace("[", "").Replace("]", "");
                 }
@@ -142,7 +142,7 @@ namespace DALVANIX.Modules.UserCenter
                                 var str = mesage.MessageContent.Split('[')[1].Split(']')[0].ToString();
                                 if (str != "")
                                 {
-                                    MessageContent = mesage.MessageContent.Replace(str, "");
+                                    MessageContent = mesage.MessageContent.Replace("[" + str + "]", "");
                                 }
                                 MessageContent = MessageContent.Replace("[", "").Replace("]", "");
                             }

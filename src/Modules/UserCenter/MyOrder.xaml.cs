@@ -78,33 +78,38 @@ namespace DALVANIX.Modules.UserCenter
 			LoadControl.IsRunning = true;
 			MemberOrderList = await App.ServiceManager.SearchMyOrderList(App.Token,PageSize, PageIndex);
             foreach(var d in MemberOrderList){
-                // The state string sets colour and buttons: "未处理" is orange and cancellable,
-                // "已通过审核" is green and shows the code, anything else is black with neither button.
-                if (d.OrderState == "未处理") //未处理，用橙色显示，可以进行取消操作
-                {
-                    d.TextColor = Color.Orange;
-                    d.ShowYZM = false;
-                    d.CanCancle = true;
-                }
-                else if (d.OrderState == "已通过审核")//已过审核，用绿色显示，可以显示验证码
-                {
-                    d.TextColor = Color.Green;
-                    d.ShowYZM = true;
-                    d.CanCancle = false;
-                }
-                else
-                {
-                    d.TextColor = Color.Black;
-                    d.ShowYZM = false;
-                    d.CanCancle = false;
-                }
-                // Added pages later get only the thumbnail conversion, so they keep the model's
-                // default colour and button flags.
-                d.OrderImage = Helper.ImageHelper.GetSmallImage(d.OrderImage);
+                ShowState(d);
             }
 			MyListView.ItemsSource = MemberOrderList;
 			LoadControl.IsRunning = false;
 		}
+
+        /// <summary>
+        /// The state string sets colour and buttons: "未处理" is orange and cancellable,
+        /// "已通过审核" is green and shows the code, anything else is black with neither button.
+        /// </summary>
+        static void ShowState(Usr_MemberOrder d)
+        {
+            if (d.OrderState == "未处理") //未处理，用橙色显示，可以进行取消操作
+            {
+                d.TextColor = Color.Orange;
+                d.ShowYZM = false;
+                d.CanCancle = true;
+            }
+            else if (d.OrderState == "已通过审核")//已过审核，用绿色显示，可以显示验证码
+            {
+                d.TextColor = Color.Green;
+                d.ShowYZM = true;
+                d.CanCancle = false;
+            }
+            else
+            {
+                d.TextColor = Color.Black;
+                d.ShowYZM = false;
+                d.CanCancle = false;
+            }
+            d.OrderImage = Helper.ImageHelper.GetSmallImage(d.OrderImage);
+        }
 
 
 		protected override async void OnAppearing()
@@ -127,11 +132,11 @@ namespace DALVANIX.Modules.UserCenter
         /// </summary>
         public void RefreshData(object sender, EventArgs e)
         {
-            // Pull-to-refresh only rebuilds the view model; it does not call LoadData or reset
-            // PageIndex.
+            // Pull-to-refresh rebuilds the view model and reloads from page 1.
             _vm = new MyOrderViewModel(this);
             BindingContext = _vm;
             MyListView.IsRefreshing = false; //刷新完成
+            LoadData();
         }
 
 		/// <summary>
@@ -187,7 +192,7 @@ namespace DALVANIX.Modules.UserCenter
 					{
 						foreach (var news in newList)
 						{
-							news.OrderImage = Helper.ImageHelper.GetSmallImage(news.OrderImage);
+							ShowState(news);
 							MemberOrderList.Add(news);
 						}
 						PageIndex++;
