@@ -27,7 +27,7 @@ namespace DALVANIX.Services
         /// 重置用户密码
         /// </summary>
         /// <returns></returns>
-        Task<ReturnMessage> FindPwd(string LoginID, string LoginPwd);
+        Task<ReturnMessage> FindPwd(string LoginID, string LoginPwd, string Code);
         /// <summary>
         /// 用户登录
         /// </summary>
@@ -38,7 +38,7 @@ namespace DALVANIX.Services
         /// 用户注册
         /// </summary>
         /// <returns></returns>
-        Task<ReturnMessage> Register(string LoginID, string LoginPwd, string address, string cardid, string name);
+        Task<ReturnMessage> Register(string LoginID, string LoginPwd, string address, string cardid, string name, string Code);
 
         /// <summary>
         /// 用户修改密码

@@ -147,11 +147,12 @@ namespace DALVANIX.Services
         /// </summary>
         /// <param name="LoginID"></param>
         /// <param name="LoginPwd"></param>
+        /// <param name="Code">短信验证码，由服务端校验</param>
         /// <returns></returns>
-        public async Task<ReturnMessage> FindPwd(string LoginID, string LoginPwd)
+        public async Task<ReturnMessage> FindPwd(string LoginID, string LoginPwd, string Code)
         {
             var uri = new Uri(string.Format(App.ServiceUrl + "Api/WebApi/FindPwd"));
-            StringContent content = JsonBody("LoginID", LoginID, "LoginPwd", LoginPwd);
+            StringContent content = JsonBody("LoginID", LoginID, "LoginPwd", LoginPwd, "Code", Code);
             try
             {
                 HttpResponseMessage response = await client.PostAsync(uri, content);
@@ -202,11 +203,12 @@ namespace DALVANIX.Services
         /// <param name="address"></param>
         /// <param name="cardid"></param>
         /// <param name="name"></param>
+        /// <param name="Code">短信验证码，由服务端校验</param>
         /// <returns></returns>
-        public async Task<ReturnMessage> Register(string LoginID, string LoginPwd,string address,string cardid,string name)
+        public async Task<ReturnMessage> Register(string LoginID, string LoginPwd,string address,string cardid,string name,string Code)
         {
             var uri = new Uri(string.Format(App.ServiceUrl + "Api/WebApi/Register"));
-            StringContent content = JsonBody("LoginID", LoginID, "LoginPwd", LoginPwd, "address", address, "cardid", cardid, "name", name);
+            StringContent content = JsonBody("LoginID", LoginID, "LoginPwd", LoginPwd, "address", address, "cardid", cardid, "name", name, "Code", Code);
             try
             {
                 HttpResponseMessage response = await client.PostAsync(uri, content);
@@ -513,8 +515,7 @@ namespace DALVANIX.Services
             ObservableCollection<Sys_Banner> entity = new ObservableCollection<Sys_Banner>();
             try
             {
-                client.GetAsync(uri).Wait();
-                HttpResponseMessage response = client.GetAsync(uri).GetAwaiter().GetResult();
+                HttpResponseMessage response = await client.GetAsync(uri);
                 if (response.IsSuccessStatusCode)
                 {
                     string content = await response.Content.ReadAsStringAsync();

@@ -73,11 +73,12 @@ namespace DALVANIX.Services
         /// </summary>
         /// <param name="LoginID">用户名</param>
         /// <param name="LoginPwd">新密码</param>
+        /// <param name="Code">短信验证码，由服务端校验</param>
         /// <returns>登录结果</returns>
-        public Task<ReturnMessage> FindPwd(string LoginID, string LoginPwd)
+        public Task<ReturnMessage> FindPwd(string LoginID, string LoginPwd, string Code)
         {
             // The new password is forwarded as given, with no hashing or checks in this layer.
-            return soapService.FindPwd(LoginID, LoginPwd);
+            return soapService.FindPwd(LoginID, LoginPwd, Code);
         }
 
         /// <summary>
@@ -96,11 +97,12 @@ namespace DALVANIX.Services
         /// </summary>
         /// <param name="LoginID">用户名</param>
         /// <param name="LoginPwd">新密码</param>
+        /// <param name="Code">短信验证码，由服务端校验</param>
         /// <returns>注册结果</returns>
-        public Task<ReturnMessage> Register(string LoginID, string LoginPwd, string address, string cardid, string name)
+        public Task<ReturnMessage> Register(string LoginID, string LoginPwd, string address, string cardid, string name, string Code)
         {
-            // Argument order after the password is address, cardid, name, all strings.
-            return soapService.Register(LoginID, LoginPwd, address, cardid,name);
+            // Argument order after the password is address, cardid, name, code, all strings.
+            return soapService.Register(LoginID, LoginPwd, address, cardid,name, Code);
         }
 
         /// <summary>

@@ -50,6 +50,10 @@ namespace DALVANIX.Server
 
         static string Get(this Dictionary<string, string> body, string key) => body.TryGetValue(key, out var v) ? v ?? "" : "";
 
+        /// <summary>The body's Code is the last SMS code sent to its LoginID.</summary>
+        static bool SmsCodeMatches(Store store, Dictionary<string, string> body) =>
+            store.SmsCodes.TryGetValue(body.Get("LoginID"), out var code) && code == body.Get("Code");
+
         /// <summary>A member as the app sees it: without the password.</summary>
         static JsonObject Public(JsonObject member)
         {
@@ -70,7 +74,7 @@ namespace DALVANIX.Server
                 var code = Random.Shared.Next(100000, 1000000).ToString();
                 lock (store.Lock) store.SmsCodes[phone] = code;
                 Console.WriteLine($"SMS to {phone}: {code}");
-                return Msg(code);
+                return Msg("验证码已发送");
             });
             api.MapGet("/GetLastVersion", () => Msg(store.LastVersion));
             api.MapPost("/Login", async (HttpRequest r) =>
@@ -89,6 +93,7 @@ namespace DALVANIX.Server
                 lock (store.Lock)
                 {
                     if (string.IsNullOrEmpty(b.Get("LoginID"))) return Msg("手机号码不能为空", 400);
+                    if (!SmsCodeMatches(store, b)) return Msg("短信码不正确！", 400);
                     if (store.Find("members", "LoginID", b.Get("LoginID")) != null) return Msg("该手机号码已注册", 400);
                     var member = new JsonObject
                     {
@@ -108,6 +113,7 @@ namespace DALVANIX.Server
                 {
                     var member = store.Find("members", "LoginID", b.Get("LoginID"));
                     if (member == null) return Msg("该手机号码未注册", 400);
+                    if (!SmsCodeMatches(store, b)) return Msg("短信码不正确！", 400);
                     member["LoginPwd"] = b.Get("LoginPwd");
                     return Msg("密码修改成功");
                 }

@@ -11,6 +11,7 @@ namespace DALVANIX.Modules.UserCenter
     public partial class FindPwd : ContentPage
     {
         FindPwdViewModel _vm;
+        /// <summary>The server's reply once a code is sent; the server alone checks the typed code.</summary>
         public string ServerCode = "";
         public FindPwd()
         {
@@ -36,11 +37,11 @@ namespace DALVANIX.Modules.UserCenter
             }
             if (ServerCode != "")
             {
-                if ((this.txt_Code.Text ?? "").Trim() == ServerCode)
+                if ((this.txt_Code.Text ?? "").Trim() != "")
                 {
                     if (this.txt_Password1.Text.Trim() == this.txt_Password2.Text.Trim())
                     {
-                        ReturnMessage _rm = await App.ServiceManager.FindPwd(this.txt_LoginID.Text.Trim(),this.txt_Password1.Text.Trim());
+                        ReturnMessage _rm = await App.ServiceManager.FindPwd(this.txt_LoginID.Text.Trim(),this.txt_Password1.Text.Trim(),this.txt_Code.Text.Trim());
                         if (_rm.IsSuccess)
                         {
                             await DisplayAlert("提示", _rm.Message, "确定");
@@ -79,7 +80,7 @@ namespace DALVANIX.Modules.UserCenter
                 await DisplayAlert("提示", "手机号码不能为空！", "确定");
                 return;
             }
-            Regex r = new Regex(@"[0-9]{11,11}");
+            Regex r = new Regex(@"^[0-9]{11,11}$");
             if (!r.IsMatch(this.txt_LoginID.Text.Trim()))
             {
                 await DisplayAlert("提示", "手机号码格式不正确！", "确定");
@@ -97,6 +98,7 @@ namespace DALVANIX.Modules.UserCenter
             {
                 ServerCode = "";
                 btn_code.Text = "发送失败";
+                btn_code.IsEnabled = true;
             }
         }    
 

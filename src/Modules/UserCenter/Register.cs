@@ -11,6 +11,7 @@ namespace DALVANIX.Modules.UserCenter
     public partial class Register : ContentPage
     {
         private RegisterViewModel _vm;
+        /// <summary>The server's reply once a code is sent; the server alone checks the typed code.</summary>
         public string ServerCode = "";
 
         public Register()
@@ -75,11 +76,11 @@ namespace DALVANIX.Modules.UserCenter
 
             if (this.ServerCode != "")
             {
-                if (txt_Code.Text.Trim() == this.ServerCode)
+                if (txt_Code.Text.Trim() != "")
                 {
                     if (txt_Password1.Text.Trim() == txt_Password2.Text.Trim())
                     {
-                        var result = await App.ServiceManager.Register(txt_LoginID.Text.Trim(), txt_Password1.Text.Trim(), "", txt_card.Text.Trim(), txt_name.Text.Trim());
+                        var result = await App.ServiceManager.Register(txt_LoginID.Text.Trim(), txt_Password1.Text.Trim(), "", txt_card.Text.Trim(), txt_name.Text.Trim(), txt_Code.Text.Trim());
                         if (result.IsSuccess)
                         {
                             await DisplayAlert("恭喜", "注册成功！", "确定");
@@ -137,7 +138,7 @@ namespace DALVANIX.Modules.UserCenter
                 return;
             }
             // 正则表达式
-            string pattern = @"[0-9]{11,11}";
+            string pattern = @"^[0-9]{11,11}$";
 
             Regex reg = new Regex(pattern);
             if (!reg.IsMatch(txt_LoginID.Text.Trim()))
