@@ -22,9 +22,9 @@ namespace DALVANIX
 
             ServiceManager = new Services.ServiceManager(new Services.RestService());
 
-            // Blocks until the saved token is read and MainPage is set, so both exist when the
-            // constructor returns.
-            LoadAuthData().Wait();
+            // Not waited for: the read resumes on this (the UI) thread, so blocking it here would
+            // never let it finish. MainPage is set once the saved token is read.
+            LoadAuthData();
         }
 
         private async Task LoadAuthData()

@@ -56,19 +56,29 @@ namespace Phone
             phone.main.Invoke(() =>
             {
                 phone.app = createApp();
-                if (phone.app.MainPage is NavigationPage nav)
+                // As a device head does, the main page shows once the app sets it, during or after its constructor.
+                if (phone.app.MainPage != null) phone.ShowMainPage();
+                else phone.app.PropertyChanged += (s, e) =>
                 {
-                    nav.Pushed += (s, e) => Changed(nav.Navigation.NavigationStack.Reverse().Skip(1).FirstOrDefault(), e.Page);
-                    nav.Popped += (s, e) => Changed(e.Page, nav.CurrentPage);
-                    nav.PoppedToRoot += (s, e) => Changed(null, nav.CurrentPage);
-                }
-                phone.app.SendStart();
-                IsPlatformEnabled.SetValue(phone.app.MainPage, true);
-                Changed(null, phone.app.MainPage is NavigationPage root ? root.CurrentPage : phone.app.MainPage);
-                phone.app.MainPage.SendAppearing();
+                    if (e.PropertyName == nameof(Application.MainPage)) phone.ShowMainPage();
+                };
             });
             phone.WaitIdle();
             return phone;
+        }
+
+        void ShowMainPage()
+        {
+            if (app.MainPage is NavigationPage nav)
+            {
+                nav.Pushed += (s, e) => Changed(nav.Navigation.NavigationStack.Reverse().Skip(1).FirstOrDefault(), e.Page);
+                nav.Popped += (s, e) => Changed(e.Page, nav.CurrentPage);
+                nav.PoppedToRoot += (s, e) => Changed(null, nav.CurrentPage);
+            }
+            app.SendStart();
+            IsPlatformEnabled.SetValue(app.MainPage, true);
+            Changed(null, app.MainPage is NavigationPage root ? root.CurrentPage : app.MainPage);
+            app.MainPage.SendAppearing();
         }
 
         static readonly PropertyInfo IsPlatformEnabled = typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
