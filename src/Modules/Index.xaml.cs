@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using DALVANIX.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -72,7 +73,8 @@ namespace DALVANIX.Modules
                 }
             }
 
-            return true;
+            // Stops once the page has left the navigation stack.
+            return Navigation.NavigationStack.Contains(this);
         }
 
         async void Handle_ItemTapped(object sender, ItemTappedEventArgs e)
@@ -166,8 +168,8 @@ namespace DALVANIX.Modules
                     });
                 });
             }
-            // The view model and the 3-second timer are created only once. The timer callback
-            // always returns true, so it never stops, and a second StartTimer would advance the
+            // The view model and the 3-second timer are created only once. The timer runs while
+            // the page is on the navigation stack, so a second StartTimer would advance the
             // banner twice per tick.
             if (IsFirst)
             {

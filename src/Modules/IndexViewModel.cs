@@ -17,7 +17,7 @@ using DALVANIX.Modules.Works;
 using DALVANIX.Modules.Heritage;
 namespace DALVANIX.Modules
 {
-    public class IndexViewModel
+    public class IndexViewModel : Helper.ObservableObject
     {
         public Index _page { get; set; }
         public Command ClickCommand { get; set; }
@@ -102,10 +102,8 @@ namespace DALVANIX.Modules
                         uri = App.FileUrl + uri;
                     }
 
-                    // The Uri constructor throws on a string that does not parse, and nothing here
-                    // catches it, so one bad banner path ends the whole load and MyItemsSource is
-                    // never set.
-                    m.Source = ImageSource.FromUri(new Uri(uri));
+                    // A path that does not parse leaves this banner without a picture.
+                    m.Source = Uri.TryCreate(uri, UriKind.Absolute, out Uri imageUri) ? ImageSource.FromUri(imageUri) : null;
                     m.Title = tp.Remark;
                     m.HyperLink = tp.HyperLink;
                     m.Introduce = tp.Introduce;
@@ -113,10 +111,9 @@ namespace DALVANIX.Modules
                 }
             }
 
-            // MyItemsSource has no change notification, so a view already bound to the old value
-            // is not told about this assignment; the carousel shows the new list only if binding
-            // reads it afterwards.
+            // The carousel bound to the old value is told of the new list.
             this.MyItemsSource = ta_data;
+            OnPropertyChanged(nameof(MyItemsSource));
         }
 
         /// <summary>

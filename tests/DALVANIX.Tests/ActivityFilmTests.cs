@@ -24,7 +24,7 @@ namespace DALVANIX.Tests
             AssertShows("carousel 1/2");
             AssertShows("list (20 rows)");
             AssertNotShows("品牌活动活动3 | 主办单位");
-            Do("more");
+            MoreTwice("SearchActivityList");
             AssertShows("list (22 rows)");
             Do("more");
             AssertShows("toast: 没有更多数据");
@@ -34,10 +34,20 @@ namespace DALVANIX.Tests
             AssertPage("WebView");
             AssertShows("文化活动横幅");
             Do("back");
+            var dream = Server.Find("activities", "ActivityTitle", "梦想剧场活动1");
+            for (int i = 0; i < 18; i++)
+            {
+                var copy = dream.DeepClone();
+                copy["ActivityID"] = "extra-" + i;
+                Server["activities"].Add(copy);
+            }
             Tap("<梦想剧场>");
             AssertPage("Activity.List");
             AssertShows("梦想剧场活动1");
             AssertNotShows("品牌活动活动1");
+            AssertShows("list (20 rows)");
+            MoreTwice("SearchActivityList");
+            AssertShows("list (21 rows)");
         }
 
         [Fact]
@@ -75,7 +85,11 @@ namespace DALVANIX.Tests
         [Fact]
         public void ActivityDetailLikesAndDislikes()
         {
-            OpenActivityDetail();
+            Start();
+            Tap("<文化活动>");
+            TapWhileLoading("品牌活动活动1", "SearchActivityEntity", "<赞>");
+            AssertNotShows("error:");
+            AssertPage("Activity.Detail");
             AssertShows("品牌活动活动1的详细介绍");
             Tap("<赞0>");
             AssertShows("toast: 点赞成功！");
@@ -216,6 +230,11 @@ namespace DALVANIX.Tests
             AssertShows("list (4 rows)");
             Do("more");
             AssertShows("list (4 rows)");
+            AddCopies(Server["films"], 17, (film, i) => film["FilmID"] = "extra-" + i);
+            Do("refresh");
+            AssertShows("list (20 rows)");
+            MoreTwice("SearchFilmList");
+            AssertShows("list (21 rows)");
             Tap("电影4");
             AssertPage("Film.Detail");
         }
@@ -225,7 +244,8 @@ namespace DALVANIX.Tests
         {
             Start(Member1);
             Tap("<影视剧场>");
-            Tap("电影1");
+            TapWhileLoading("电影1", "SearchFilmEntity", "<赞>");
+            AssertNotShows("error:");
             AssertPage("Film.Detail");
             AssertShows("电影1的剧情介绍");
             LikeDislikeAndCollect();

@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
 using DALVANIX.Server;
 using Microsoft.AspNetCore.Builder;
 using Xunit;
@@ -25,11 +28,30 @@ namespace DALVANIX.Tests
 
         protected const string Member1 = "13800000001";
 
+        /// <summary>Web calls, by the last part of their path (such as "SMSCode"), that fail as with no network.</summary>
+        protected readonly ConcurrentDictionary<string, bool> Failing = new ConcurrentDictionary<string, bool>();
+
+        /// <summary>Web calls that the server answers only after this many milliseconds, as over a slow network.</summary>
+        protected readonly ConcurrentDictionary<string, int> Slow = new ConcurrentDictionary<string, int>();
+
+        /// <summary>Every web call the server got, by the last part of its path.</summary>
+        protected readonly ConcurrentQueue<string> Calls = new ConcurrentQueue<string>();
+
         protected AppTest()
         {
             web = Program.Build(new[] { "--urls", "http://127.0.0.1:0" }, Server);
+            web.Use(async (context, next) =>
+            {
+                var call = context.Request.Path.Value.Split('/').Last();
+                Calls.Enqueue(call);
+                if (Slow.TryGetValue(call, out var ms)) await Task.Delay(ms);
+                if (Failing.ContainsKey(call)) context.Response.StatusCode = 503;
+                else await next();
+            });
             web.StartAsync().Wait();
         }
+
+        protected int CountOf(string call) => Calls.Count(c => c == call);
 
         protected string ServiceUrl => web.Urls.First() + "/";
 
@@ -88,6 +110,38 @@ namespace DALVANIX.Tests
                 change(item, i);
                 items.Add(item);
             }
+        }
+
+        /// <summary>Adds a third banner to the category, its image address mistyped (a port that is not a number).</summary>
+        protected void AddBannerWithABadAddress(string categoryId)
+        {
+            var banner = (JsonObject)Server["banners"].First(b => b["CategoryID"].ToString() == categoryId).DeepClone();
+            banner["BannerImage"] = "http://www.org-site.example:80a/banner.jpg";
+            banner["SortID"] = 3;
+            Server["banners"].Add(banner);
+        }
+
+        /// <summary>Scrolls the list to its end twice while the next page is still on its way.</summary>
+        protected void MoreTwice(string call)
+        {
+            Slow[call] = 1000;
+            var first = Task.Run(() => Phone.Do("more"));
+            Thread.Sleep(300);
+            Do("more");
+            first.Wait();
+            Slow.TryRemove(call, out _);
+        }
+
+        /// <summary>Taps the row, then the action on the page it opens while that page's data is still on its way.</summary>
+        protected void TapWhileLoading(string row, string call, string action)
+        {
+            Slow[call] = 1500;
+            var open = Task.Run(() => Phone.Do("tap " + N(row)));
+            Thread.Sleep(500);
+            Screen = Phone.Screen();
+            Tap(action);
+            Screen = open.Result + Screen;
+            Slow.TryRemove(call, out _);
         }
 
         /// <summary>Removes the saved sign-in, so the next start is signed out.</summary>

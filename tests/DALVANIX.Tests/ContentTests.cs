@@ -82,10 +82,12 @@ namespace DALVANIX.Tests
         public void HeritageHomeShowsBannersTilesAndItsNewsList()
         {
             AddContents("de108f82-820b-4001-a018-9fab36a39007", "非遗新闻", 20);
+            AddBannerWithABadAddress("6389356a-bcf2-47c0-a8e3-d3e4d1fe50a7");
             Start();
             Tap("<非遗文化>");
             AssertPage("Heritage.Index");
-            AssertShows("carousel 1/2");
+            AssertShows("carousel 1/3");
+            AssertNotShows("error:");
             AssertShows("list (20 rows)");
             Do("more");
             AssertShows("list (22 rows)");
@@ -112,7 +114,8 @@ namespace DALVANIX.Tests
             AssertShows("list (11 rows)");
             Do("more");
             AssertShows("toast: 没有更多数据");
-            Tap("非遗项目2");
+            TapWhileLoading("非遗项目2", "SearchHeritageEntity", "<赞>");
+            AssertNotShows("error:");
             AssertPage("Heritage.Detail");
             AssertShows("非遗项目2的详细介绍");
             Tap("<我要收藏>");
@@ -155,6 +158,12 @@ namespace DALVANIX.Tests
             Do("back");
             Tap("文化场馆1");
             AssertShows("场馆1的详细介绍");
+            Do("back");
+            AddCopies(Server["stadiums"], 18, (stadium, i) => stadium["StadiumID"] = "extra-" + i);
+            Do("refresh");
+            AssertShows("list (20 rows)");
+            MoreTwice("SearchStadiumList");
+            AssertShows("list (21 rows)");
         }
 
         [Fact]
@@ -185,9 +194,12 @@ namespace DALVANIX.Tests
         {
             AddContents("997fc172-9898-4c9d-bc59-c34bedc873a6", "纪事", 15);
             Start();
+            Slow["SearchBannerList"] = 4000;
             Tap("<文化档案>");
             AssertPage("Dossier.Index");
             AssertShows("carousel 1/2");
+            AssertNotShows("error:");
+            Slow.Clear();
             Tap("<image");
             AssertPage("WebView");
             Do("back");
@@ -213,8 +225,12 @@ namespace DALVANIX.Tests
         {
             AddContents("f828a2e8-228d-4df6-80e5-a4cf4d98d99e", "职能", 20);
             Start();
+            Slow["SearchBannerList"] = 4000;
             Tap("<信息公开>");
             AssertPage("GovPublish.Index");
+            AssertShows("carousel 1/2");
+            AssertNotShows("error:");
+            Slow.Clear();
             Tap("<image");
             AssertPage("WebView");
             AssertShows("政务公开横幅");
@@ -256,8 +272,12 @@ namespace DALVANIX.Tests
         public void CultureNewsShowsItsOwnList()
         {
             Start();
+            Slow["SearchBannerList"] = 4000;
             Tap("<文化资讯>");
             AssertPage("Information.Index");
+            AssertShows("carousel 1/2");
+            AssertNotShows("error:");
+            Slow.Clear();
             Tap("<image");
             AssertPage("WebView");
             Do("back");

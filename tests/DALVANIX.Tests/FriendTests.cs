@@ -107,6 +107,11 @@ namespace DALVANIX.Tests
             Do("ok");
             AssertShows("toast: 删除成功");
             Assert.DoesNotContain(Server["messages"], m => m["MessageContent"].ToString() == "周六上午见");
+
+            Do("back");
+            var polls = CountOf("SearchFriendMessageListByBeginDate");
+            Thread.Sleep(9000);
+            Assert.Equal(polls, CountOf("SearchFriendMessageListByBeginDate"));
         }
     }
 }

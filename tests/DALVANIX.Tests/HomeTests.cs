@@ -17,6 +17,7 @@ namespace DALVANIX.Tests
             AssertShows("[培训创研]培训讲座课程1");
             AssertShows("[影视剧场]电影1");
             AssertNotShows("alert:");
+            Assert.Equal(1, CountOf("SearchBannerList"));
         }
 
         [Fact]

@@ -80,7 +80,7 @@ namespace DALVANIX.Tests
             Tap("<艺术学堂>");
             AssertPage("Train.List");
             AssertShows("list (20 rows)");
-            Do("more");
+            MoreTwice("SearchTrainList");
             AssertShows("list (24 rows)");
             Do("more");
             AssertShows("toast: 没有更多数据");
@@ -155,6 +155,12 @@ namespace DALVANIX.Tests
             Tap("原创剧目2");
             AssertPage("Train.CollectDetail");
             AssertShows("剧团作品2的详细介绍");
+            Do("back");
+            AddCopies(Server["collects"], 18, (collect, i) => collect["TrainCollectID"] = "extra-" + i);
+            Do("refresh");
+            AssertShows("list (20 rows)");
+            MoreTwice("SearchCollectList");
+            AssertShows("list (21 rows)");
         }
 
         void OpenBookHome(string loginId = null)
@@ -167,8 +173,10 @@ namespace DALVANIX.Tests
         [Fact]
         public void BookHomeShowsBannersTilesAndReaderActivities()
         {
+            AddBannerWithABadAddress("e9dc8184-5af8-4d1f-97b5-8fb658d69298");
             OpenBookHome();
-            AssertShows("carousel 1/2");
+            AssertShows("carousel 1/3");
+            AssertNotShows("error:");
             AssertShows("读者活动活动1");
             AssertNotShows("读者活动活动3");
             foreach (var (tile, page, shows) in new[] { ("<新书推荐>", "Book.List", "新书1"), ("<读者活动>", "Book.ActivityList", "读者活动活动3"),
@@ -210,7 +218,8 @@ namespace DALVANIX.Tests
         {
             OpenBookHome(Member1);
             Tap("<新书推荐>");
-            Tap("新书1");
+            TapWhileLoading("新书1", "SearchBookEntity", "<赞>");
+            AssertNotShows("error:");
             AssertPage("Book.Detail");
             AssertShows("新书1的内容介绍");
             LikeDislikeAndCollect();
@@ -245,6 +254,8 @@ namespace DALVANIX.Tests
             Tap("<图书查询>");
             AssertPage("Book.WXFWList");
             AssertShows("查询方式: 任意词 {");
+            Tap("[查 询]");
+            AssertNotShows("error:");
             Do($"type {N("{任意词|")} 著者");
             Type("请输入关键字", "罗贯中");
             Do("refresh");

@@ -23,7 +23,7 @@ namespace DALVANIX.Modules.Activity
             BindingContext = new DetailViewModel(this);
 
             // LoadData is async void, so the constructor returns before the entity arrives.
-            // ActivityEntity stays null until then, and the action handlers read it.
+            // ActivityEntity stays null until then, and the view model's actions wait for it.
             LoadData(id);
 
             btn_submit.Clicked += Btn_submit_Clicked;
@@ -353,6 +353,8 @@ namespace DALVANIX.Modules.Activity
                     {
                         page.Navigation.PopAsync();
                     }
+                    // The actions below need the activity, which arrives after the page opens.
+                    if (page.ActivityEntity == null) return;
                     if (id == "btn_wysc")
                     {
                         page.Shouchang();

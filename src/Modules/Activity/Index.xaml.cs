@@ -36,7 +36,7 @@ namespace DALVANIX.Modules.Activity
         /// </summary>
         bool OnTimer()
         {
-            if (_vm.MyItemsSource.Count > 0)
+            if (_vm.MyItemsSource != null && _vm.MyItemsSource.Count > 0)
             {
                 if (carousel.Position == _vm.MyItemsSource.Count - 1)
                 {
@@ -47,8 +47,8 @@ namespace DALVANIX.Modules.Activity
                     carousel.Position++;
                 }
             }
-            //返回 true 表示继续循环执行，如果返回 false 表示停止循环执行
-            return true;
+            //返回 true 表示继续循环执行，如果返回 false 表示停止循环执行：页面离开导航栈后停止
+            return Navigation.NavigationStack.Contains(this);
         }
 
         /// <summary>
@@ -74,7 +74,7 @@ namespace DALVANIX.Modules.Activity
         {
             PageIndex = 1;
             LoadControl.IsRunning = true;
-            ActivityList = await App.ServiceManager.SearchActivityList("", "", "", "预告中", "", 20, 1);
+            ActivityList = await App.ServiceManager.SearchActivityList("", "", "", "预告中", "", 20, 1) ?? new ObservableCollection<CMSExtend_Activity>();
             foreach (var item in ActivityList)
             {
                 string state = "";
@@ -201,6 +201,8 @@ namespace DALVANIX.Modules.Activity
         /// </summary>
         public async void LoadMoreData()
         {
+            // A page still loading would be asked for twice.
+            if (LoadControl.IsRunning) return;
             try
             {
                 if (ActivityList.Count < PageIndex * PageSize)
@@ -273,17 +275,16 @@ namespace DALVANIX.Modules.Activity
                         PageIndex++;
                     }
                     this.MyListView.ItemsSource = ActivityList;
+                    MyListView.HeightRequest = ActivityList.Count * 170;
                     LoadControl.IsRunning = false;
                 }
 
             }
             catch
             {
-                DependencyService.Get<IToast>().ShortAlert("没有更多数据");
+                DependencyService.Get<IToast>().ShortAlert("操作失败,请稍后重试！");
                 LoadControl.IsRunning = false;
-                // After a failure PageIndex still advances. Count then falls below PageIndex *
-                // PageSize, which stops further load attempts.
-                PageIndex++;
+                // PageIndex stays, so the next scroll asks for the failed page again.
             }
         }
     }

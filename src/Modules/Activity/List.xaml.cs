@@ -220,6 +220,8 @@ namespace DALVANIX.Modules.Activity
 
         public async void LoadMoreData()
         {
+            // A page still loading would be asked for twice.
+            if (LoadControl.IsRunning) return;
             try {
                 if (ActivityList.Count < PageIndex * PageSize)
                 {
@@ -313,12 +315,10 @@ namespace DALVANIX.Modules.Activity
                 }
             catch (Exception) {
                 
-                    // Any failure while fetching is reported as "no more data" and still advances
-                    // PageIndex, so the next scroll asks for the page after the one that failed.
-                    DependencyService.Get<IToast>().ShortAlert("没有更多数据");
+                    DependencyService.Get<IToast>().ShortAlert("操作失败,请稍后重试！");
 
                     LoadControl.IsRunning = false;
-                    PageIndex++;
+                    // PageIndex stays, so the next scroll asks for the failed page again.
                 
             }
             

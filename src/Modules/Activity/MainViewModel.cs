@@ -11,7 +11,7 @@ namespace DALVANIX.Modules.Activity
     /// Holds the commands and banner data for the activity main page, and navigates through the
     /// page passed in.
     /// </summary>
-    public class MainViewModel
+    public class MainViewModel : Helper.ObservableObject
     {
         public ObservableCollection<SplashModel> SplashList;
 
@@ -70,7 +70,7 @@ namespace DALVANIX.Modules.Activity
                     {
                         ImageUrl = App.FileUrl + ImageUrl;
                     }
-                    model.Source = ImageSource.FromUri(new Uri(ImageUrl));
+                    model.Source = Uri.TryCreate(ImageUrl, UriKind.Absolute, out Uri imageUri) ? ImageSource.FromUri(imageUri) : null;
                     model.Title = banner.Remark;
                     model.HyperLink = banner.HyperLink;
                     model.Introduce = banner.Introduce;
@@ -78,9 +78,9 @@ namespace DALVANIX.Modules.Activity
                 }
             }
             // The list is assigned once, after every banner is processed, so the carousel sees
-            // either nothing or the complete set; MyItemsSource raises no change notification, so
-            // a binding made earlier keeps its old value.
+            // either nothing or the complete set; a binding made earlier is told of the new value.
             this.MyItemsSource = _SplashList;
+            OnPropertyChanged(nameof(MyItemsSource));
         }
 
 

@@ -92,10 +92,14 @@ namespace DALVANIX.Modules.Activity
         private void Btn_reset_Clicked(object sender, EventArgs e)
         {
             // The subcategory rows are hidden first so the main category row is visible again
-            // after a reset. The three clears then remove all highlights, and SelectInit empties
-            // the fields and labels once more.
+            // after a reset. The clears then remove all highlights, subcategory rows included,
+            // and SelectInit empties the fields and labels once more.
             CategoryChildrenHide();
             CategoryClear();
+            Box_Category_PPHDClear();
+            Box_Category_NDZDHDClear();
+            Box_Category_XHGCClear();
+            Box_Category_ZLZSClear();
             TypeClear();
             StateClear();
             SelectInit("", "", "", "");

@@ -178,6 +178,8 @@ namespace DALVANIX.Modules.Book
         }
         public async void LoadMoreData()
         {
+            // A page still loading would be asked for twice.
+            if (LoadControl.IsRunning) return;
             try
             {
                 // This repeats the LastAppear test because LoadMoreData is public and can be
@@ -257,9 +259,9 @@ namespace DALVANIX.Modules.Book
             }
             catch (Exception)
             {
-                DependencyService.Get<IToast>().ShortAlert("没有更多数据");
+                DependencyService.Get<IToast>().ShortAlert("操作失败,请稍后重试！");
                 LoadControl.IsRunning = false;
-                PageIndex++;
+                // PageIndex stays, so the next scroll asks for the failed page again.
             }
         }
     }

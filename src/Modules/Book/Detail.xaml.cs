@@ -34,8 +34,8 @@ namespace DALVANIX.Modules.Book
 
         /// <summary>
         /// Runs from the constructor without being awaited, so BookEntity stays null until the
-        /// service returns; the footer buttons are live before then, and Shouchang, Zan, Cai,
-        /// Comment and Order all read BookEntity fields.
+        /// service returns; Shouchang, Zan, Cai, Comment and Order all read BookEntity fields, so
+        /// the footer buttons do nothing before then.
         /// </summary>
         private async void LoadData(string id)
         {
@@ -289,6 +289,8 @@ namespace DALVANIX.Modules.Book
                         // navigation finishes.
                         page.Navigation.PopAsync();
                     }
+                    // The actions below need the book, which arrives after the page opens.
+                    if (page.BookEntity == null) return;
                     if (clickname == "btn_wysc")
                     {
                         page.Shouchang();

@@ -27,7 +27,7 @@ namespace DALVANIX.Modules.Book
         bool OnTimer()
         {
 
-            if (_vm.MyItemsSource.Count > 0)
+            if (_vm.MyItemsSource != null && _vm.MyItemsSource.Count > 0)
             {
                 // After the last banner the carousel wraps to the first; with no banners the
                 // position is left alone.
@@ -41,9 +41,8 @@ namespace DALVANIX.Modules.Book
                 }
             }
 
-            // Returning true keeps the timer repeating every three seconds for as long as the app
-            // runs.
-            return true;
+            // The timer repeats every three seconds until the page has left the navigation stack.
+            return Navigation.NavigationStack.Contains(this);
         }
         private async void Handle_ItemTapped(object sender, ItemTappedEventArgs e)
         {
@@ -59,7 +58,7 @@ namespace DALVANIX.Modules.Book
             // directly rather than PageSize and PageIndex.
             PageIndex = 1;
             LoadControl.IsRunning = true;
-            ActivityList = await App.ServiceManager.SearchActivityList("8174a48a-aed6-4f54-b08d-2beda839443e", "", "", "预告中", "", 20, 1);
+            ActivityList = await App.ServiceManager.SearchActivityList("8174a48a-aed6-4f54-b08d-2beda839443e", "", "", "预告中", "", 20, 1) ?? new ObservableCollection<CMSExtend_Activity>();
 
             foreach (var item in ActivityList)
             {
@@ -194,6 +193,8 @@ namespace DALVANIX.Modules.Book
         }
         public async void LoadMoreData()        //上拉刷新
         {
+            // A page still loading would be asked for twice.
+            if (LoadControl.IsRunning) return;
             try
             {
                 // The end-of-list rule is repeated here because LoadMoreData is public and can be
@@ -269,16 +270,15 @@ namespace DALVANIX.Modules.Book
                         PageIndex++;
                     }
                     MyListView.ItemsSource = ActivityList;
+                    MyListView.HeightRequest = ActivityList.Count * 170;
                     LoadControl.IsRunning = false;
                 }
             }
             catch
             {
-                // On any failure the page number is still advanced, so the next attempt asks for
-                // the following page.
-                DependencyService.Get<IToast>().ShortAlert("没有更多数据");
+                DependencyService.Get<IToast>().ShortAlert("操作失败,请稍后重试！");
                 LoadControl.IsRunning = false;
-                PageIndex++;
+                // PageIndex stays, so the next scroll asks for the failed page again.
             }
         }
 

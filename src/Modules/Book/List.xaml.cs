@@ -89,7 +89,7 @@ namespace DALVANIX.Modules.Book
             PageIndex = 1;
             LoadControl.IsRunning = true;
 
-            BookList = await App.ServiceManager.SearchBookList(CategoryID, Type, State, PageSize, PageIndex);
+            BookList = await App.ServiceManager.SearchBookList(CategoryID, Type, State, PageSize, PageIndex) ?? new ObservableCollection<CMSExtend_Book>();
             foreach (var model in BookList)
             {
                 var color = "";
@@ -169,6 +169,8 @@ namespace DALVANIX.Modules.Book
 
         public async void LoadMoreData()
         {
+            // A page still loading would be asked for twice.
+            if (LoadControl.IsRunning) return;
             try
             {
                 if (BookList.Count < PageIndex * PageSize)
@@ -219,11 +221,9 @@ namespace DALVANIX.Modules.Book
             }
             catch
             {
-                DependencyService.Get<IToast>().ShortAlert("没有更多数据");
+                DependencyService.Get<IToast>().ShortAlert("操作失败,请稍后重试！");
                 LoadControl.IsRunning = false;
-                // PageIndex also advances after a failure, so the next attempt asks for the page
-                // after the one that failed.
-                PageIndex++;
+                // PageIndex stays, so the next scroll asks for the failed page again.
             }
         }
 

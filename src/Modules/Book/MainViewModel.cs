@@ -7,7 +7,7 @@ using System.Collections.ObjectModel;
 
 namespace DALVANIX.Modules.Book
 {
-    public class MainViewModel
+    public class MainViewModel : Helper.ObservableObject
     {
         public ObservableCollection<SplashModel> SplashList;
         public Index _page { get; set; }
@@ -44,8 +44,8 @@ namespace DALVANIX.Modules.Book
         }
 
         /// <summary>
-        /// This is async void, so an exception from the service call or from new Uri cannot be
-        /// awaited or caught by the constructor that starts it.
+        /// This is async void, so the constructor that starts it cannot await it. An image path that
+        /// does not parse leaves its banner without a picture.
         /// </summary>
         public async void LoadBanner()
         {
@@ -64,17 +64,17 @@ namespace DALVANIX.Modules.Book
                     // scheme anywhere in the string, not only at the start.
                     if (!url.Contains("http://") && !url.Contains("https://"))
                         url = App.FileUrl + url;
-                    ad.Source = ImageSource.FromUri(new Uri(url));
+                    ad.Source = Uri.TryCreate(url, UriKind.Absolute, out Uri imageUri) ? ImageSource.FromUri(imageUri) : null;
                     ad.Title = banner.Remark;
                     ad.HyperLink = banner.HyperLink;
                     ad.Introduce = banner.Introduce;
                     ads.Add(ad);
                 }
             }
-            // MyItemsSource is assigned only after the await completes, and this class raises no
-            // property-changed notification, so a binding that has already read the property will
-            // not see the new collection.
+            // MyItemsSource is assigned only after the await completes; a binding that has already
+            // read the property is told of the new collection.
             MyItemsSource = ads;
+            OnPropertyChanged(nameof(MyItemsSource));
         }
 
         private async void ClickCommandEvent(object parameter)

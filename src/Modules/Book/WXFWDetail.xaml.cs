@@ -122,6 +122,8 @@ namespace DALVANIX.Modules.Book
         }
         public async void LoadMoreData()
         {
+            // A page still loading would be asked for twice.
+            if (LoadControl.IsRunning) return;
             try
             {
                 if (BookList.Count < PageIndex * PageSize)
@@ -156,13 +158,11 @@ namespace DALVANIX.Modules.Book
             }
             catch
             {
-                //发生异常提示没有更多数据          
-                DependencyService.Get<IToast>().ShortAlert("没有更多数据"
+                //发生异常提示操作失败          
+                DependencyService.Get<IToast>().ShortAlert("操作失败,请稍后重试！"
                         );
                 LoadControl.IsRunning = false;
-                // PageIndex also advances on failure, so once the list is full the next check
-                // shows the end-of-data toast instead of repeating the failed request.
-                PageIndex = PageIndex+1;
+                // PageIndex stays, so the next scroll asks for the failed page again.
             }
         }
         public async void Order(BookEntityDetail entity)

@@ -74,7 +74,7 @@ namespace DALVANIX.Modules.Book
                 // DisplayValue is the field code passed to the search service, not the label shown
                 // in the picker.
                 SearchType = ((SearchWay)ddl_SearchWay.SelectedItem).DisplayValue;
-                SearchValue = txt_SearchValue.Text.Trim();
+                SearchValue = (txt_SearchValue.Text ?? "").Trim();
                 LoadData();
             }
         }
@@ -163,6 +163,8 @@ namespace DALVANIX.Modules.Book
         #region 加载更多数据
         public async void LoadMoreData()
         {
+            // A page still loading would be asked for twice.
+            if (LoadControl.IsRunning) return;
             try
             {
                 //不足每页数量则直接返回
@@ -198,12 +200,9 @@ namespace DALVANIX.Modules.Book
             }
             catch
             {
-                DependencyService.Get<IToast>().ShortAlert("没有更多数据");
+                DependencyService.Get<IToast>().ShortAlert("操作失败,请稍后重试！");
                 LoadControl.IsRunning = false;
-                // Moving PageIndex on after a failure makes Count fall below PageIndex * PageSize.
-                // For example, 40 rows with PageIndex 3 gives 40 < 60, so later scrolls stop
-                // requesting.
-                PageIndex++;
+                // PageIndex stays, so the next scroll asks for the failed page again.
             }
         }
         #endregion

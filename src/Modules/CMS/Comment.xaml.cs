@@ -66,8 +66,9 @@ namespace DALVANIX.Modules.CMS
                 // Whitespace-only text counts as empty, and the text is trimmed before it is sent.
                 if (!string.IsNullOrWhiteSpace(txt_message.Text))
                 {
-                    // The indicator spins only while the request is in flight; the send button is
-                    // not disabled, so repeated taps can send more than once.
+                    // The indicator spins only while the request is in flight; a repeated tap
+                    // meanwhile sends nothing.
+                    if (LoadControl.IsRunning) return;
                     LoadControl.IsRunning = true;
                     var result = await App.ServiceManager.Comment(App.Token,CategoryID,CategoryType,TableObject,ID, txt_message.Text.Trim());
                     LoadControl.IsRunning = false;

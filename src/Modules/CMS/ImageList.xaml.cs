@@ -121,6 +121,8 @@ namespace DALVANIX.Modules.CMS
 
 		public async void LoadMoreData()
 		{
+			// A page still loading would be asked for twice.
+			if (LoadControl.IsRunning) return;
 			try
 			{
 				if (ContentList.Count < (PageIndex * PageSize))
@@ -157,9 +159,9 @@ namespace DALVANIX.Modules.CMS
 			}
 			catch
 			{
-				DependencyService.Get<Extended.IToast>().ShortAlert("没有更多数据");
+				DependencyService.Get<Extended.IToast>().ShortAlert("操作失败,请稍后重试！");
 				LoadControl.IsRunning = false;
-				PageIndex = PageIndex + 1;
+				// PageIndex stays, so the next scroll asks for the failed page again.
 			}
 
 		}

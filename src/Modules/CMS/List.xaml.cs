@@ -131,6 +131,8 @@ namespace DALVANIX.Modules.CMS
 
         public async void LoadMoreData()
         {
+            // A page still loading would be asked for twice.
+            if (LoadControl.IsRunning) return;
             try
             {
                 if (ContentList.Count < (PageIndex * PageSize))
@@ -166,11 +168,9 @@ namespace DALVANIX.Modules.CMS
             }
             catch
             {
-                DependencyService.Get<IToast>().ShortAlert("没有更多数据");
+                DependencyService.Get<IToast>().ShortAlert("操作失败,请稍后重试！");
                 LoadControl.IsRunning = false;
-                // Advancing the index after a failure makes Count fall below PageIndex * PageSize,
-                // so later scrolls stop requesting more.
-                PageIndex++;
+                // PageIndex stays, so the next scroll asks for the failed page again.
             }
         }
     }

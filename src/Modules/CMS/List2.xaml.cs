@@ -125,6 +125,8 @@ namespace DALVANIX.Modules.CMS
 
         public async void LoadMoreData()
         {
+            // A page still loading would be asked for twice.
+            if (LoadControl.IsRunning) return;
             try
             {
                 if (ContentList.Count < (PageIndex * PageSize))
@@ -157,11 +159,9 @@ namespace DALVANIX.Modules.CMS
             }
             catch
             {
-                DependencyService.Get<IToast>().ShortAlert("没有更多数据");
+                DependencyService.Get<IToast>().ShortAlert("操作失败,请稍后重试！");
                 LoadControl.IsRunning = false;
-                // After a failed request the index still advances, so ContentList.Count falls
-                // below PageIndex * PageSize and later scrolls stop requesting.
-                PageIndex++;
+                // PageIndex stays, so the next scroll asks for the failed page again.
             }
         }
     }

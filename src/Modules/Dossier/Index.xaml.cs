@@ -27,10 +27,9 @@ namespace DALVANIX.Modules.Dossier
 
 		private bool OnTimer()
 		{
-			if (_vm.MyItemsSource.Count > 0)
+			if (_vm.MyItemsSource != null && _vm.MyItemsSource.Count > 0)
 			{
-				// Wraps from the last banner back to the first; the timer keeps running for the
-				// page's lifetime because OnTimer always returns true.
+				// Wraps from the last banner back to the first.
 				if (carousel.Position == _vm.MyItemsSource.Count - 1)
 					carousel.Position = 0;
 				else
@@ -38,7 +37,8 @@ namespace DALVANIX.Modules.Dossier
 
 			}
 
-			return true; // return true to repeat counting, false to stop timer
+			// Repeats until the page has left the navigation stack.
+			return Navigation.NavigationStack.Contains(this);
 		}
 		async void Handle_ItemTapped(object sender, ItemTappedEventArgs e)
 		{
@@ -54,7 +54,7 @@ namespace DALVANIX.Modules.Dossier
 		{
 			PageIndex = 1;
 			LoadControl.IsRunning = true;
-			ContentList = await App.ServiceManager.SearchDossierList(PageSize, PageIndex);
+			ContentList = await App.ServiceManager.SearchDossierList(PageSize, PageIndex) ?? new System.Collections.ObjectModel.ObservableCollection<CMS_Content>();
 			foreach (var item in ContentList)
 			{
 				item.ImageUrl = ImageHelper.GetSmallImage(item.ImageUrl);
@@ -121,6 +121,8 @@ namespace DALVANIX.Modules.Dossier
 		}
 		public async void LoadMoreData()
 		{
+			// A page still loading would be asked for twice.
+			if (LoadControl.IsRunning) return;
 			try
 			{
 				if (ContentList.Count < PageIndex * PageSize)
@@ -149,15 +151,15 @@ namespace DALVANIX.Modules.Dossier
 
 					}
 					MyListView.ItemsSource = ContentList;
+					MyListView.HeightRequest = ContentList.Count * 170;
 					LoadControl.IsRunning = false;
 				}
 			}
 			catch
 			{
-				DependencyService.Get<IToast>().ShortAlert("没有更多数据");
+				DependencyService.Get<IToast>().ShortAlert("操作失败,请稍后重试！");
 				LoadControl.IsRunning = false;
-				// On failure the index still advances, so the same page is not requested again.
-				PageIndex++;
+				// PageIndex stays, so the next scroll asks for the failed page again.
 			}
 
 		}

@@ -7,7 +7,7 @@ using Xamarin.Forms;
 
 namespace DALVANIX.Modules.Dossier
 {
-    public class MainViewModel
+    public class MainViewModel : Helper.ObservableObject
     {
         private const string BannerAppId = "00000000-0000-0000-0000-000000000000";
 
@@ -104,16 +104,16 @@ namespace DALVANIX.Modules.Dossier
                     {
                         str = App.FileUrl + str;
                     }
-                    item.Source = ImageSource.FromUri(new Uri(str));
+                    item.Source = Uri.TryCreate(str, UriKind.Absolute, out Uri imageUri) ? ImageSource.FromUri(imageUri) : null;
                     item.Title = sys_Banner.Remark;
                     item.HyperLink = sys_Banner.HyperLink;
                     item.Introduce = sys_Banner.Introduce;
                     splashList.Add(item);
                 }
             }
-            // The property raises no change notification, so a view bound before this line runs
-            // does not see the new list unless it reads the property again.
+            // A view bound before this line runs is told of the new list.
             MyItemsSource = splashList;
+            OnPropertyChanged(nameof(MyItemsSource));
         }
     }
 }

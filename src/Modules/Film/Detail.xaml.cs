@@ -16,7 +16,7 @@ namespace DALVANIX.Modules.Film
             BindingContext = new DetailViewModel(this);
 
             // LoadData runs without being awaited, so FilmEntity stays null until the service call
-            // returns. The tap handlers below all read FilmEntity.
+            // returns. The tap handlers below all read FilmEntity, so they wait for it.
             LoadData(id);
 
             btn_submit.Clicked += Btn_submit_Clicked;
@@ -340,6 +340,8 @@ namespace DALVANIX.Modules.Film
                         // has left.
                         page.Navigation.PopAsync();
                     }
+                    // The actions below need the film, which arrives after the page opens.
+                    if (page.FilmEntity == null) return;
                     if (command == "btn_wysc")
                     {
                         page.Shouchang();

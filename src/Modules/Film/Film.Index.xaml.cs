@@ -31,7 +31,7 @@ namespace DALVANIX.Modules.Film
 
         bool OnTimer()
         {
-            if (_vm.MyItemsSource.Count > 0)
+            if (_vm.MyItemsSource != null && _vm.MyItemsSource.Count > 0)
             {
                 // After the last banner the carousel wraps back to the first; an empty source
                 // leaves the position untouched.
@@ -44,9 +44,8 @@ namespace DALVANIX.Modules.Film
                     carousel.Position += 1;
                 }
             }
-            // Returning true keeps the timer repeating every three seconds for as long as the page
-            // exists.
-            return true;
+            // The timer repeats every three seconds until the page has left the navigation stack.
+            return Navigation.NavigationStack.Contains(this);
         }
 
         private async void Handle_ItemTapped(object sender, ItemTappedEventArgs e)
@@ -68,7 +67,7 @@ namespace DALVANIX.Modules.Film
             // one again.
             PageIndex = 1;
             LoadControl.IsRunning = true;
-            ContentList = await App.ServiceManager.SearchFilmList("", "", "预约中", PageSize, PageIndex);
+            ContentList = await App.ServiceManager.SearchFilmList("", "", "预约中", PageSize, PageIndex) ?? new ObservableCollection<CMSExtend_Film>();
             foreach (var item in ContentList)
             {
                 string state = "";
@@ -183,6 +182,8 @@ namespace DALVANIX.Modules.Film
 
         public async void LoadMoreData()
         {
+            // A page still loading would be asked for twice.
+            if (LoadControl.IsRunning) return;
             try
             {
                 if (ContentList.Count < (PageIndex * PageSize))
@@ -248,16 +249,15 @@ namespace DALVANIX.Modules.Film
                         PageIndex = PageIndex + 1;
                     }
                     this.MyListView.ItemsSource = ContentList;
+                    MyListView.HeightRequest = ContentList.Count * 170;
                     LoadControl.IsRunning = false;
                 }
             }
             catch
             {
-                DependencyService.Get<IToast>().ShortAlert("没有更多数据");
+                DependencyService.Get<IToast>().ShortAlert("操作失败,请稍后重试！");
                 LoadControl.IsRunning = false;
-                // On failure the page number still moves forward, so the next attempt requests the
-                // following page.
-                PageIndex = PageIndex + 1;
+                // PageIndex stays, so the next scroll asks for the failed page again.
             }
 
 

@@ -213,6 +213,8 @@ namespace DALVANIX.Modules.Film
 
         public async void LoadMoreData()
         {
+            // A page still loading would be asked for twice.
+            if (LoadControl.IsRunning) return;
             try
             {
                 if (FilmList.Count < (PageIndex * PageSize))
@@ -296,9 +298,9 @@ namespace DALVANIX.Modules.Film
             }
             catch
             {
-                DependencyService.Get<IToast>().ShortAlert("没有更多数据");
+                DependencyService.Get<IToast>().ShortAlert("操作失败,请稍后重试！");
                 LoadControl.IsRunning = false;
-                PageIndex++;
+                // PageIndex stays, so the next scroll asks for the failed page again.
             }
 
         }

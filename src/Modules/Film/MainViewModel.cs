@@ -10,7 +10,7 @@ using System.Linq;
 
 namespace DALVANIX.Modules.Film
 {
-    public class MainViewModel
+    public class MainViewModel : Helper.ObservableObject
     {
         public ObservableCollection<SplashModel> SplashList;
         public Index _page { get; set; }
@@ -65,7 +65,7 @@ namespace DALVANIX.Modules.Film
                     {
                         image = App.FileUrl + image;
                     }
-                    model.Source = ImageSource.FromUri(new Uri(image));
+                    model.Source = Uri.TryCreate(image, UriKind.Absolute, out Uri imageUri) ? ImageSource.FromUri(imageUri) : null;
                     model.Title = item.Remark;
                     model.HyperLink = item.HyperLink;
                     model.Introduce = item.Introduce;
@@ -76,6 +76,7 @@ namespace DALVANIX.Modules.Film
             // The collection is built fully before being assigned, so MyItemsSource stays null
             // until the awaited call finishes and only then gets a complete list.
             MyItemsSource = coll;
+            OnPropertyChanged(nameof(MyItemsSource));
         }
 
         private async void ClickCommandEvent(object parameter)

@@ -134,6 +134,8 @@ namespace DALVANIX.Modules.GovPublish {
         /// 加载下页数据
         /// </summary>
         public async void LoadMoreData() {
+            // A page still loading would be asked for twice.
+            if (LoadControl.IsRunning) return;
             try {
                 // 如果系统已有的数据等于PageSize，继续增加数据，否则，没必要增加
                 if (ContentList.Count < (PageIndex) * PageSize) {
@@ -164,11 +166,9 @@ namespace DALVANIX.Modules.GovPublish {
                     LoadControl.IsRunning = false;
                 }
             } catch {
-                DependencyService.Get<IToast>().ShortAlert("没有更多数据");
+                DependencyService.Get<IToast>().ShortAlert("操作失败,请稍后重试！");
                 LoadControl.IsRunning = false;
-                // Advancing on failure makes Count fall below PageIndex * PageSize, which stops
-                // later scroll loads from retrying.
-                PageIndex += 1;
+                // PageIndex stays, so the next scroll asks for the failed page again.
             }
         }
         #endregion

@@ -30,7 +30,7 @@ namespace DALVANIX.Modules.GovPublish
 
         bool OnTimer()
         {
-            if (_vm.MyItemsSource.Count > 0)
+            if (_vm.MyItemsSource != null && _vm.MyItemsSource.Count > 0)
             {
                 // After the last banner the carousel wraps back to the first.
                 if (carousel.Position == (_vm.MyItemsSource.Count - 1))
@@ -42,9 +42,8 @@ namespace DALVANIX.Modules.GovPublish
                     carousel.Position += 1;
                 }
             }
-            // Returning true keeps Device.StartTimer firing every 3 seconds for as long as the
-            // page exists.
-            return true;
+            // Device.StartTimer fires every 3 seconds until the page has left the navigation stack.
+            return Navigation.NavigationStack.Contains(this);
         }
 
 
@@ -143,6 +142,8 @@ namespace DALVANIX.Modules.GovPublish
         /// </summary>
         public async void LoadMoreData()
         {
+            // A page still loading would be asked for twice.
+            if (LoadControl.IsRunning) return;
             try
             {
                 if (ContentList.Count < (PageIndex * PageSize))
@@ -170,9 +171,9 @@ namespace DALVANIX.Modules.GovPublish
             }
             catch
             {
-                DependencyService.Get<IToast>().ShortAlert("没有更多数据");
+                DependencyService.Get<IToast>().ShortAlert("操作失败,请稍后重试！");
                 LoadControl.IsRunning = false;
-                PageIndex++;
+                // PageIndex stays, so the next scroll asks for the failed page again.
             }
         }
     }

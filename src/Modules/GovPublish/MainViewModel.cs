@@ -9,7 +9,7 @@ using Xamarin.Forms;
 
 namespace DALVANIX.Modules.GovPublish
 {
-    public class MainViewModel
+    public class MainViewModel : Helper.ObservableObject
     {
         public Index _page { get; set; }
         public ICommand LoadMoreCommand { get; set; }
@@ -43,6 +43,7 @@ namespace DALVANIX.Modules.GovPublish
             set
             {
                 _myItemsSource = value;
+                OnPropertyChanged();
             }
         }
 
@@ -151,13 +152,13 @@ namespace DALVANIX.Modules.GovPublish
                     newsplash.SortID = splashData.SortID;
                     string filePath = splashData.BannerImage;
                     // Paths without an http or https scheme are treated as server-relative and
-                    // prefixed with App.FileUrl; a relative value that does not form a valid
-                    // absolute URI makes the Uri constructor throw inside this async void method.
+                    // prefixed with App.FileUrl; a value that does not form a valid absolute URI
+                    // leaves the banner without a picture.
                     if (!filePath.Contains("http://") && !filePath.Contains("https://"))
                     {
                         filePath = DALVANIX.App.FileUrl + filePath;
                     }
-                    newsplash.Source = ImageSource.FromUri(new Uri(filePath));
+                    newsplash.Source = Uri.TryCreate(filePath, UriKind.Absolute, out Uri imageUri) ? ImageSource.FromUri(imageUri) : null;
                     newsplash.Title = splashData.Remark;
                     newsplash.HyperLink = splashData.HyperLink;
                     newsplash.Introduce = splashData.Introduce;

@@ -19,7 +19,7 @@ namespace DALVANIX.Modules.Heritage
             BindingContext = new DetailViewModel(this);
 
             // LoadData is async void and is not awaited, so the constructor returns before
-            // HeritageEntity is set and taps can arrive while it is still null.
+            // HeritageEntity is set; taps that arrive while it is still null do nothing.
             LoadData(id);
         }
 
@@ -67,6 +67,8 @@ namespace DALVANIX.Modules.Heritage
                     {
                         page.Navigation.PopAsync(); ;
                     }
+                    // The actions below need the heritage item, which arrives after the page opens.
+                    if (page.HeritageEntity == null) return;
                     if (parameterName == "btn_wysc")
                     {
                         page.Shouchang();
@@ -96,8 +98,6 @@ namespace DALVANIX.Modules.Heritage
             {
                 //收藏
                 LoadControl.IsRunning = true;
-                // Only this method dereferences HeritageEntity after the token check; if the load
-                // failed or is still pending, HeritageEntity is null and this line throws.
                 ReturnMessage returnMessage = await App.ServiceManager.Shoucang(App.Token, "Heritage", "91aaad70-a6f8-4a35-8cc8-a58d9096e4b9", this.HeritageEntity.HeritageID, HeritageEntity.HeritageName, HeritageEntity.HeritageImage, "");
                 LoadControl.IsRunning = false;
 

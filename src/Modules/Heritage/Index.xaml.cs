@@ -45,8 +45,8 @@ namespace DALVANIX.Modules.Heritage
                 }
             }
 
-            // Returning true keeps the 3-second timer running for as long as the app runs.
-            return true;
+            // The 3-second timer runs until the page has left the navigation stack.
+            return Navigation.NavigationStack.Contains(this);
         }
 
         async void Handle_ItemTapped(object sender, Xamarin.Forms.ItemTappedEventArgs e)
@@ -68,7 +68,7 @@ namespace DALVANIX.Modules.Heritage
             PageIndex = 1;
             LoadControl.IsRunning = true;
 
-            this.ContentList = await App.ServiceManager.SearchContentList("de108f82-820b-4001-a018-9fab36a39007", PageSize, PageIndex);
+            this.ContentList = await App.ServiceManager.SearchContentList("de108f82-820b-4001-a018-9fab36a39007", PageSize, PageIndex) ?? new ObservableCollection<CMS_Content>();
             foreach (var item in this.ContentList)
             {
                 item.ImageUrl = Helper.ImageHelper.GetSmallImage(item.ImageUrl);
@@ -154,6 +154,8 @@ namespace DALVANIX.Modules.Heritage
 
         public async void LoadMoreData()
         {
+            // A page still loading would be asked for twice.
+            if (LoadControl.IsRunning) return;
             try
             {
 
@@ -183,6 +185,7 @@ namespace DALVANIX.Modules.Heritage
                     }
 
                     MyListView.ItemsSource = ContentList;
+                    MyListView.HeightRequest = ContentList.Count * 170;
                     LoadControl.IsRunning = false;
                 }
 
@@ -191,9 +194,9 @@ namespace DALVANIX.Modules.Heritage
             }
             catch
             {
-                DependencyService.Get<IToast>().ShortAlert("没有更多数据");
+                DependencyService.Get<IToast>().ShortAlert("操作失败,请稍后重试！");
                 LoadControl.IsRunning = false;
-                PageIndex++;
+                // PageIndex stays, so the next scroll asks for the failed page again.
 
             }
         }

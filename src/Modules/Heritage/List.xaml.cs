@@ -76,9 +76,8 @@ namespace DALVANIX.Modules.Heritage
             PageIndex = 1;//初始都是第一页
             LoadControl.IsRunning = true;
 
-            // CategoryID, Type and State are stored but not passed here; the search always uses
-            // empty filters, so every category shows the same list.
-            HeritageList = await App.ServiceManager.SearchHeritageList("", "","", PageSize, PageIndex);
+            // The page's CategoryID is the search's first filter, the level.
+            HeritageList = await App.ServiceManager.SearchHeritageList(CategoryID, Type, State, PageSize, PageIndex);
             foreach (var item in HeritageList)
             {                
                 // These edits change the item objects themselves, so each item must pass through
@@ -148,6 +147,8 @@ namespace DALVANIX.Modules.Heritage
         //加载更多信息
         public async void LoadMoreData()
         {
+            // A page still loading would be asked for twice.
+            if (LoadControl.IsRunning) return;
             try
             {
                 if (HeritageList.Count < PageIndex * PageSize)
@@ -164,7 +165,7 @@ namespace DALVANIX.Modules.Heritage
                     // once items arrive, so an empty page leaves the count check failing the same
                     // way next time.
                     int _pageIndex = PageIndex + 1;
-                    ObservableCollection<CMSExtend_Heritage> _HeritageList = await App.ServiceManager.SearchHeritageList("", "", "", PageSize, _pageIndex);
+                    ObservableCollection<CMSExtend_Heritage> _HeritageList = await App.ServiceManager.SearchHeritageList(CategoryID, Type, State, PageSize, _pageIndex);
                     if (_HeritageList.Count > 0)
                     {
                         foreach (CMSExtend_Heritage _item in _HeritageList)
@@ -182,11 +183,9 @@ namespace DALVANIX.Modules.Heritage
             }              
             catch
             {
-                DependencyService.Get<IToast>().ShortAlert("没有更多数据");
+                DependencyService.Get<IToast>().ShortAlert("操作失败,请稍后重试！");
                 LoadControl.IsRunning = false;
-                // On failure the page is still advanced, so the next attempt asks for the page
-                // after the one that failed.
-                PageIndex = PageIndex + 1;
+                // PageIndex stays, so the next scroll asks for the failed page again.
             }
         }
     }

@@ -15,7 +15,7 @@ namespace DALVANIX.Modules.Heritage
     /// <summary>
     /// Backs the heritage home page, wiring its banner, module and detail taps to navigation.
     /// </summary>
-    public class MainViewModel
+    public class MainViewModel : Helper.ObservableObject
     {
         public ObservableCollection<SplashModel> SplashList;
         public Index _page { get; set; }
@@ -111,7 +111,7 @@ namespace DALVANIX.Modules.Heritage
                     if (!url.Contains("http://") && !url.Contains("https://")) {
                         url = App.FileUrl + url;
                     }
-                    banner.Source = ImageSource.FromUri(new Uri(url));
+                    banner.Source = Uri.TryCreate(url, UriKind.Absolute, out Uri imageUri) ? ImageSource.FromUri(imageUri) : null;
                     banner.Title = cms.Remark;
                     banner.HyperLink = cms.HyperLink;
                     banner.Introduce = cms.Introduce;
@@ -120,6 +120,7 @@ namespace DALVANIX.Modules.Heritage
             }
             // MyItemsSource is replaced in one step, only after every banner has been built.
             MyItemsSource = SplashList;
+            OnPropertyChanged(nameof(MyItemsSource));
         }
     }
 }

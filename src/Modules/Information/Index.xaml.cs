@@ -30,12 +30,12 @@ namespace DALVANIX.Modules.Information
         }
 
         /// <summary>
-        /// Returning true keeps the timer repeating. Each tick reads the current _vm, so it follows
-        /// a view model replaced by a refresh.
+        /// The timer repeats while the page is on the navigation stack. Each tick reads the current
+        /// _vm, so it follows a view model replaced by a refresh.
         /// </summary>
         private bool OnTimer()
         {
-            if (_vm.MyItemsSource.Count > 0)
+            if (_vm.MyItemsSource != null && _vm.MyItemsSource.Count > 0)
             {
                 // After the last banner it wraps back to the first.
                 if (carousel.Position == _vm.MyItemsSource.Count - 1)
@@ -47,7 +47,8 @@ namespace DALVANIX.Modules.Information
                     carousel.Position++;
                 }
             }
-            return true;
+            // Stops once the page has left the navigation stack.
+            return Navigation.NavigationStack.Contains(this);
         }
 
         async void Handle_ItemTapped(object sender, ItemTappedEventArgs e)
@@ -66,7 +67,7 @@ namespace DALVANIX.Modules.Information
             // A full load always restarts paging at the first page.
             PageIndex = 1;
             LoadControl.IsRunning = true;
-            ContentList = await App.ServiceManager.SearchInformationList(PageSize, PageIndex);
+            ContentList = await App.ServiceManager.SearchInformationList(PageSize, PageIndex) ?? new ObservableCollection<CMS_Content>();
 
             foreach (var item in ContentList)
             {
@@ -144,6 +145,8 @@ namespace DALVANIX.Modules.Information
 
         public async void LoadMoreData()
         {
+            // A page still loading would be asked for twice.
+            if (LoadControl.IsRunning) return;
             try
             {
                 //当资源小于当前页码时，提示内容。（当前页码肯定不会小于1）
@@ -173,6 +176,7 @@ namespace DALVANIX.Modules.Information
                         PageIndex++;
                     }
                     MyListView.ItemsSource = ContentList;
+                    MyListView.HeightRequest = ContentList.Count * 170;
                     LoadControl.IsRunning = false;
                 }
 
@@ -180,11 +184,9 @@ namespace DALVANIX.Modules.Information
             }
             catch
             {
-                DependencyService.Get<IToast>().ShortAlert("没有更多数据");
+                DependencyService.Get<IToast>().ShortAlert("操作失败,请稍后重试！");
                 LoadControl.IsRunning = false;
-                // On failure the index still advances, so the next attempt asks for the following
-                // page.
-                PageIndex++;
+                // PageIndex stays, so the next scroll asks for the failed page again.
             }
         }
     }

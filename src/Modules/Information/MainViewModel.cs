@@ -8,7 +8,7 @@ namespace DALVANIX.Modules.Information
     /// <summary>
     /// View model for the Index information page; commands navigate using that page.
     /// </summary>
-    public class MainViewModel
+    public class MainViewModel : Helper.ObservableObject
     {
         public Index _page { get; set; }
         public ICommand LoadMoreCommand { get; set; }
@@ -64,7 +64,7 @@ namespace DALVANIX.Modules.Information
                     {
                         bannerurl = App.FileUrl + bannerurl;
                     }
-                    b.Source = ImageSource.FromUri(new Uri(bannerurl));
+                    b.Source = Uri.TryCreate(bannerurl, UriKind.Absolute, out Uri imageUri) ? ImageSource.FromUri(imageUri) : null;
                     b.Title = item.Remark;
                     b.HyperLink = item.HyperLink;
                     b.Introduce = item.Introduce;
@@ -74,6 +74,7 @@ namespace DALVANIX.Modules.Information
             // The list is assigned only after every banner has been converted, replacing the
             // collection rather than adding to it.
             MyItemsSource = splashCollection;
+            OnPropertyChanged(nameof(MyItemsSource));
         }
 
         async void ClickCommandEvent(object parameter)

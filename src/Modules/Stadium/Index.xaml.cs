@@ -48,7 +48,7 @@ namespace DALVANIX.Modules.Stadium
 			PageIndex = 1;
 			LoadControl.IsRunning = true;
 
-            StadiumList = await App.ServiceManager.SearchStadiumList("","", PageSize, PageIndex);
+            StadiumList = await App.ServiceManager.SearchStadiumList("","", PageSize, PageIndex) ?? new ObservableCollection<CMSExtend_Stadium>();
 
             foreach(var item in StadiumList)
             {
@@ -132,6 +132,8 @@ namespace DALVANIX.Modules.Stadium
 
 		public async void LoadMoreData()
 		{
+            // A page still loading would be asked for twice.
+            if (LoadControl.IsRunning) return;
             try
             {
                 if (StadiumList.Count < PageIndex * PageSize)
@@ -181,12 +183,9 @@ namespace DALVANIX.Modules.Stadium
             }
             catch (Exception)
             {
-                DependencyService.Get<IToast>().ShortAlert("没有更多数据");
+                DependencyService.Get<IToast>().ShortAlert("操作失败,请稍后重试！");
                 LoadControl.IsRunning = false;
-                // Bumping PageIndex after a failure makes the count check above fail from now on.
-                // For example, 40 items with PageIndex 3 gives 40 < 60, so scrolling stops
-                // retrying.
-                PageIndex++;
+                // PageIndex stays, so the next scroll asks for the failed page again.
             }
             
 		}

@@ -133,6 +133,8 @@ namespace DALVANIX.Modules.Train
         }
         public async void LoadMoreData()
         {
+            // A page still loading would be asked for twice.
+            if (LoadControl.IsRunning) return;
             try
             {
                 // A page shorter than PageIndex * PageSize means the last page was reached. With
@@ -177,11 +179,9 @@ namespace DALVANIX.Modules.Train
             }
             catch
             {
-                DependencyService.Get<IToast>().ShortAlert("没有更多数据");
+                DependencyService.Get<IToast>().ShortAlert("操作失败,请稍后重试！");
                 LoadControl.IsRunning = false;
-                // After a failed fetch PageIndex still advances. The item count then falls below
-                // PageIndex * PageSize, so later scrolling stops requesting pages.
-                PageIndex++;
+                // PageIndex stays, so the next scroll asks for the failed page again.
             }
         }
     }

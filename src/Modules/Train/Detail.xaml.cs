@@ -306,7 +306,8 @@ namespace DALVANIX.Modules.Train
                     {
                         page.Navigation.PopAsync();
                     }
-                    
+                    // The actions below need the training, which arrives after the page opens.
+                    if (page.TrainEntity == null) return;
                     if (param == "btn_wysc")
                     {
                         page.Shouchang();

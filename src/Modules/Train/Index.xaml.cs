@@ -29,7 +29,7 @@ namespace DALVANIX.Modules.Train {
         }
 
         bool OnTimer() {
-            if (_vm.MyItemsSource.Count > 0) {
+            if (_vm.MyItemsSource != null && _vm.MyItemsSource.Count > 0) {
                 // After the last slide the carousel wraps to the first. An empty source is skipped
                 // so Position is never set on an empty carousel.
                 if (carousel.Position == (_vm.MyItemsSource.Count - 1)) {
@@ -38,8 +38,8 @@ namespace DALVANIX.Modules.Train {
                     carousel.Position += 1;
                 }
             }
-            // Returning true keeps the timer repeating every three seconds.
-            return true;
+            // The timer repeats every three seconds until the page has left the navigation stack.
+            return Navigation.NavigationStack.Contains(this);
         }
 
         private async void Handle_ItemTapped(object sender, ItemTappedEventArgs e) {
@@ -57,7 +57,7 @@ namespace DALVANIX.Modules.Train {
             LoadControl.IsRunning = true;
             // The page size passed here matches PageSize, which the paging arithmetic in
             // LastAppear relies on.
-            TrainList = await App.ServiceManager.SearchTrainList("", "", "报名中", 20, 1);
+            TrainList = await App.ServiceManager.SearchTrainList("", "", "报名中", 20, 1) ?? new ObservableCollection<CMSExtend_Train>();
                                                         
             foreach (var item in TrainList) {
                 string stateStr = "";
@@ -166,6 +166,8 @@ namespace DALVANIX.Modules.Train {
         }
 
         public async void LoadMoreData() {
+            // A page still loading would be asked for twice.
+            if (LoadControl.IsRunning) return;
             try {
                 if (TrainList.Count >= PageIndex * PageSize) {
                     LoadControl.IsRunning = true;
@@ -213,17 +215,16 @@ namespace DALVANIX.Modules.Train {
                         PageIndex++;
                     }
                     MyListView.ItemsSource = TrainList;
+                    MyListView.HeightRequest = TrainList.Count * 170;
                     LoadControl.IsRunning = false;
                 } else {
                     if(PageIndex == 1) return;
                     else DependencyService.Get<IToast>().ShortAlert("没有更多数据");
                 }
             } catch {
-                DependencyService.Get<IToast>().ShortAlert("没有更多数据");
+                DependencyService.Get<IToast>().ShortAlert("操作失败,请稍后重试！");
                 LoadControl.IsRunning = false;
-                // After a failed request PageIndex still advances. With 20 items and PageIndex 2,
-                // 20 < 40, so later scrolls stop requesting and show the toast instead.
-                PageIndex++;
+                // PageIndex stays, so the next scroll asks for the failed page again.
             }
         }
     }

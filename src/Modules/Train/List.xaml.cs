@@ -185,6 +185,8 @@ namespace DALVANIX.Modules.Train
         }
         public async void LoadMoreData()
         {
+            // A page still loading would be asked for twice.
+            if (LoadControl.IsRunning) return;
             try
             {
                 if (TrainList.Count < PageIndex * PageSize)
@@ -257,11 +259,9 @@ namespace DALVANIX.Modules.Train
             }
             catch
             {
-                DependencyService.Get<IToast>().ShortAlert("没有更多数据");
+                DependencyService.Get<IToast>().ShortAlert("操作失败,请稍后重试！");
                 LoadControl.IsRunning = false;
-                // On a failure the page is still counted as consumed. The next attempt asks for
-                // the following page, so the failed page is never retried.
-                PageIndex++;
+                // PageIndex stays, so the next scroll asks for the failed page again.
             }
         }
     }

@@ -11,7 +11,7 @@ namespace DALVANIX.Modules.Train
     /// View model for the training home page; it routes navigation through the Index page passed
     /// in.
     /// </summary>
-    public class MainViewModel
+    public class MainViewModel : Helper.ObservableObject
     {
         public ObservableCollection<SplashModel> SplashList;
 
@@ -76,22 +76,23 @@ namespace DALVANIX.Modules.Train
                     tmp.SortID = item.SortID;
                     var url = item.BannerImage;
                     // Relative paths get App.FileUrl prepended; a value containing either scheme
-                    // anywhere is used as is. A malformed result makes the Uri constructor throw
-                    // inside an async void method.
+                    // anywhere is used as is. A malformed result leaves the banner without a
+                    // picture.
                     if (!url.Contains("http://") && !url.Contains("https://"))
                     {
                         url = App.FileUrl + url;
                     }
-                    tmp.Source = ImageSource.FromUri(new Uri(url));
+                    tmp.Source = Uri.TryCreate(url, UriKind.Absolute, out Uri imageUri) ? ImageSource.FromUri(imageUri) : null;
                     tmp.Title = item.Remark;
                     tmp.HyperLink = item.HyperLink;
                     tmp.Introduce = item.Introduce;
                     source.Add(tmp);
                 }
             }
-            // The list is built off to the side and assigned in one step; the property raises no
-            // change notification, so a view that bound earlier keeps its old source.
+            // The list is built off to the side and assigned in one step; a view that bound
+            // earlier is told of the new source.
             MyItemsSource = source;
+            OnPropertyChanged(nameof(MyItemsSource));
         }
 
         /// <summary>

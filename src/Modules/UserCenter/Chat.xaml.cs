@@ -39,11 +39,11 @@ namespace DALVANIX.Modules.UserCenter
         }
 
         /// <summary>
-        /// Runs every eight seconds; returning true keeps the timer alive for the life of the app
-        /// process, including after this page is left.
+        /// Runs every eight seconds until this page has left the navigation stack.
         /// </summary>
         bool OnTimer()
         {
+            if (!Navigation.NavigationStack.Contains(this)) return false;
             // Chooses incremental fetch once a cursor exists, otherwise a full first-page reload.
             if(LastSearchItemEndDate!=default(DateTime))
             {
@@ -75,6 +75,8 @@ namespace DALVANIX.Modules.UserCenter
             // Whitespace-only or empty input sends nothing and shows no message.
             if(!string.IsNullOrEmpty(txt_message.Text?.Trim()))
             {
+                // A repeated tap while the message is being sent sends nothing.
+                if (LoadControl.IsRunning) return;
                 LoadControl.IsRunning = true;
                 // Sends the trimmed text; the spinner runs only for the duration of the request.
                 var result = await App.ServiceManager.AddMessage(App.Token, FriendEntity.MemberID, txt_message.Text.Trim());

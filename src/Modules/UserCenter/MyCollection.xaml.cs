@@ -121,6 +121,8 @@ namespace DALVANIX.Modules.UserCenter
 
         public async void LoadMoreData()
         {
+            // A page still loading would be asked for twice.
+            if (LoadControl.IsRunning) return;
             try
             {
                 // Repeats the end-of-data check because LoadMoreData is public and can be called
@@ -153,11 +155,9 @@ namespace DALVANIX.Modules.UserCenter
             }
             catch
             {
-                DependencyService.Get<IToast>().ShortAlert("没有更多数据");
+                DependencyService.Get<IToast>().ShortAlert("操作失败,请稍后重试！");
                 LoadControl.IsRunning = false;
-                // After a failed request the page still advances, so the next scroll asks for the
-                // following page instead of retrying this one.
-                PageIndex++;
+                // PageIndex stays, so the next scroll asks for the failed page again.
             }
         }
         #endregion

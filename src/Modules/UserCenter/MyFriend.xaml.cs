@@ -51,6 +51,8 @@ namespace DALVANIX.Modules.UserCenter
 
         public async void LoadMoreData()
         {
+            // A page still loading would be asked for twice.
+            if (LoadControl.IsRunning) return;
             if (FriendList.Count < PageIndex * PageSize)
             {
                 if (PageIndex != 1)

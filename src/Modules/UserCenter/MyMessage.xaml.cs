@@ -115,6 +115,8 @@ namespace DALVANIX.Modules.UserCenter
         }
         public async void LoadMoreData()
         {
+            // A page still loading would be asked for twice.
+            if (LoadControl.IsRunning) return;
             try
             {
                 // This repeats the end-of-data check because LoadMoreData is public and can be
@@ -164,9 +166,9 @@ namespace DALVANIX.Modules.UserCenter
             }
             catch
             {
-                DependencyService.Get<IToast>().ShortAlert("没有更多数据");
+                DependencyService.Get<IToast>().ShortAlert("操作失败,请稍后重试！");
                 LoadControl.IsRunning = false;
-                this.PageIndex++;
+                // PageIndex stays, so the next scroll asks for the failed page again.
             }
 
         }

@@ -171,6 +171,8 @@ namespace DALVANIX.Modules.UserCenter
 		/// </summary>
 		public async void LoadMoreData()
 		{
+			// A page still loading would be asked for twice.
+			if (LoadControl.IsRunning) return;
 			try
 			{
 				if (MemberOrderList.Count < PageIndex * PageSize)
@@ -204,11 +206,9 @@ namespace DALVANIX.Modules.UserCenter
 			}
 			catch
 			{
-				DependencyService.Get<Extended.IToast>().ShortAlert("没有更多数据");
+				DependencyService.Get<Extended.IToast>().ShortAlert("操作失败,请稍后重试！");
 				LoadControl.IsRunning = false;
-				// On failure PageIndex still advances, so the list becomes shorter than PageIndex
-				// * PageSize and further loading stops.
-				PageIndex++;
+				// PageIndex stays, so the next scroll asks for the failed page again.
 			}
 		}
 

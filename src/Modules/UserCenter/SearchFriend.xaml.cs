@@ -31,7 +31,7 @@ namespace DALVANIX.Modules.UserCenter
 
         private void Btn_search_Clicked(object sender, EventArgs e)
         {
-            SearchValue = txt_SearchValue.Text.Trim();            
+            SearchValue = (txt_SearchValue.Text ?? "").Trim();            
             LoadData();
         }
 
@@ -129,6 +129,8 @@ namespace DALVANIX.Modules.UserCenter
 
         public async void LoadMoreData()
         {
+            // A page still loading would be asked for twice.
+            if (LoadControl.IsRunning) return;
             try
             {
                 if (MemberList.Count < PageIndex * PageSize)
@@ -157,11 +159,9 @@ namespace DALVANIX.Modules.UserCenter
             }
             catch
             {
-                DependencyService.Get<IToast>().ShortAlert("没有更多数据");
+                DependencyService.Get<IToast>().ShortAlert("操作失败,请稍后重试！");
                 LoadControl.IsRunning = false;
-                // PageIndex still advances on failure, so the next bottom-reached check compares
-                // against a larger page total and stops asking again.
-                PageIndex++;
+                // PageIndex stays, so the next scroll asks for the failed page again.
             }
         }
     }

@@ -98,6 +98,8 @@ namespace DALVANIX.Modules.Works
 
         public async void LoadMoreData()
         {
+            // A page still loading would be asked for twice.
+            if (LoadControl.IsRunning) return;
             try
             {
                 if (WorksList.Count < PageIndex * PageSize)
@@ -129,11 +131,9 @@ namespace DALVANIX.Modules.Works
             }
             catch
             {
-                DependencyService.Get<IToast>().ShortAlert("没有更多数据");
+                DependencyService.Get<IToast>().ShortAlert("操作失败,请稍后重试！");
                 LoadControl.IsRunning = false;
-                // On failure the page number still advances, so the next attempt requests the page
-                // after the failed one.
-                PageIndex++;
+                // PageIndex stays, so the next scroll asks for the failed page again.
             }
         }
     }
