@@ -84,10 +84,12 @@ namespace DALVANIX.Tests
             AddContents("de108f82-820b-4001-a018-9fab36a39007", "非遗新闻", 20);
             AddBannerWithABadAddress("6389356a-bcf2-47c0-a8e3-d3e4d1fe50a7");
             Start();
+            Slow["SearchBannerList"] = 1000;
             Tap("<非遗文化>");
             AssertPage("Heritage.Index");
             AssertShows("carousel 1/3");
             AssertNotShows("error:");
+            Slow.Clear();
             AssertShows("list (20 rows)");
             Do("more");
             AssertShows("list (22 rows)");

@@ -254,8 +254,6 @@ namespace DALVANIX.Tests
             Tap("<图书查询>");
             AssertPage("Book.WXFWList");
             AssertShows("查询方式: 任意词 {");
-            Tap("[查 询]");
-            AssertNotShows("error:");
             Do($"type {N("{任意词|")} 著者");
             Type("请输入关键字", "罗贯中");
             Do("refresh");

@@ -74,7 +74,7 @@ namespace DALVANIX.Modules.Book
                 // DisplayValue is the field code passed to the search service, not the label shown
                 // in the picker.
                 SearchType = ((SearchWay)ddl_SearchWay.SelectedItem).DisplayValue;
-                SearchValue = (txt_SearchValue.Text ?? "").Trim();
+                SearchValue = txt_SearchValue.Text.Trim();
                 LoadData();
             }
         }

@@ -31,7 +31,7 @@ namespace DALVANIX.Modules.UserCenter
 
         private void Btn_search_Clicked(object sender, EventArgs e)
         {
-            SearchValue = (txt_SearchValue.Text ?? "").Trim();            
+            SearchValue = txt_SearchValue.Text.Trim();            
             LoadData();
         }
 
