@@ -168,6 +168,8 @@ namespace DALVANIX.Tests
         public void Dispose()
         {
             web.StopAsync().Wait();
+            // Releases the server's file watchers too, of which a user may hold only so many.
+            web.DisposeAsync().AsTask().Wait();
         }
     }
 }
