@@ -34,13 +34,7 @@ namespace DALVANIX.Tests
             AssertPage("WebView");
             AssertShows("文化活动横幅");
             Do("back");
-            var dream = Server.Find("activities", "ActivityTitle", "梦想剧场活动1");
-            for (int i = 0; i < 18; i++)
-            {
-                var copy = dream.DeepClone();
-                copy["ActivityID"] = "extra-" + i;
-                Server["activities"].Add(copy);
-            }
+            AddCopies(Server["activities"], 18, (copy, i) => copy["ActivityID"] = "extra-" + i, Server.Find("activities", "ActivityTitle", "梦想剧场活动1"));
             Tap("<梦想剧场>");
             AssertPage("Activity.List");
             AssertShows("梦想剧场活动1");

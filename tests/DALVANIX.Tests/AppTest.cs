@@ -101,12 +101,12 @@ namespace DALVANIX.Tests
             AssertShows("toast: 收藏成功！");
         }
 
-        /// <summary>Adds n copies of the collection's first item, each changed by the action.</summary>
-        protected static void AddCopies(JsonArray items, int n, Action<JsonObject, int> change)
+        /// <summary>Adds n copies of the original (else the collection's first item), each changed by the action.</summary>
+        protected static void AddCopies(JsonArray items, int n, Action<JsonObject, int> change, JsonNode original = null)
         {
             for (int i = 0; i < n; i++)
             {
-                var item = (JsonObject)items[0].DeepClone();
+                var item = (JsonObject)(original ?? items[0]).DeepClone();
                 change(item, i);
                 items.Add(item);
             }

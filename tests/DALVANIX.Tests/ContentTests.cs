@@ -22,6 +22,17 @@ namespace DALVANIX.Tests
             }
         }
 
+        /// <summary>Opens the tile's page with its banners slower than the banner timer's first tick.</summary>
+        void OpenWithSlowBanners(string tile, string page)
+        {
+            Slow["SearchBannerList"] = 4000;
+            Tap(tile);
+            AssertPage(page);
+            AssertShows("carousel 1/2");
+            AssertNotShows("error:");
+            Slow.Clear();
+        }
+
         [Fact]
         public void NewsListPagesRefreshesAndOpensTheArticle()
         {
@@ -196,12 +207,7 @@ namespace DALVANIX.Tests
         {
             AddContents("997fc172-9898-4c9d-bc59-c34bedc873a6", "纪事", 15);
             Start();
-            Slow["SearchBannerList"] = 4000;
-            Tap("<文化档案>");
-            AssertPage("Dossier.Index");
-            AssertShows("carousel 1/2");
-            AssertNotShows("error:");
-            Slow.Clear();
+            OpenWithSlowBanners("<文化档案>", "Dossier.Index");
             Tap("<image");
             AssertPage("WebView");
             Do("back");
@@ -227,12 +233,7 @@ namespace DALVANIX.Tests
         {
             AddContents("f828a2e8-228d-4df6-80e5-a4cf4d98d99e", "职能", 20);
             Start();
-            Slow["SearchBannerList"] = 4000;
-            Tap("<信息公开>");
-            AssertPage("GovPublish.Index");
-            AssertShows("carousel 1/2");
-            AssertNotShows("error:");
-            Slow.Clear();
+            OpenWithSlowBanners("<信息公开>", "GovPublish.Index");
             Tap("<image");
             AssertPage("WebView");
             AssertShows("政务公开横幅");
@@ -274,12 +275,7 @@ namespace DALVANIX.Tests
         public void CultureNewsShowsItsOwnList()
         {
             Start();
-            Slow["SearchBannerList"] = 4000;
-            Tap("<文化资讯>");
-            AssertPage("Information.Index");
-            AssertShows("carousel 1/2");
-            AssertNotShows("error:");
-            Slow.Clear();
+            OpenWithSlowBanners("<文化资讯>", "Information.Index");
             Tap("<image");
             AssertPage("WebView");
             Do("back");
