@@ -137,6 +137,18 @@ namespace DALVANIX.Tests
             AssertShows("您预约的活动已通过审核");
             AssertShows("您获得了10积分");
             AssertNotShows("好啊，一起去");
+            // An empty bracket pair is dropped, not the whole text, on the first page and the next.
+            AddCopies(Server["messages"], 20, (message, i) =>
+            {
+                message["MessageID"] = "extra-" + i;
+                message["MessageContent"] = i == 0 ? "讲座[]改期" : i == 19 ? "展览[]延期" : "[积分]您获得了" + i + "积分";
+                message["CreateDate"] = i == 0 ? "2026-12-30T09:00:00" : i == 19 ? "2026-11-01T09:00:00" : "2026-12-10T09:00:00";
+            }, Server["messages"].Last());
+            Do("refresh");
+            AssertShows("讲座改期");
+            Do("more");
+            AssertShows("list (22 rows)");
+            AssertShows("展览延期");
         }
     }
 }

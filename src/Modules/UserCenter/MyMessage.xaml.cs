@@ -39,13 +39,13 @@ namespace DALVANIX.Modules.UserCenter
             MessageList = await App.ServiceManager.MemberMessageList(App.Token, PageSize, PageIndex);
             foreach (var mesage in MessageList)
             {
-                var MessageContent = "";
+                var MessageContent = mesage.MessageContent;
                 try
                 {
                     // Text between the first '[' and the following ']' is removed along with the
-                    // brackets, so "abc[XY]def" becomes "abcdef". With no '[' the index 1 lookup
-                    // throws and the catch keeps the text unchanged; a null MessageContent also
-                    // throws and stays null.
+                    // brackets, so "abc[XY]def" becomes "abcdef" and "abc[]def" becomes "abcdef".
+                    // With no '[' the index 1 lookup throws and the catch keeps the text unchanged;
+                    // a null MessageContent also throws and stays null.
                     var str = mesage.MessageContent.Split('[')[1].Split(']')[0].ToString();
                     if(str != "")
                     {
@@ -138,7 +138,7 @@ namespace DALVANIX.Modules.UserCenter
                     {
                         foreach (var mesage in newMessageList)
                         {
-                            var MessageContent = "";
+                            var MessageContent = mesage.MessageContent;
                             try
                             {
                                 var str = mesage.MessageContent.Split('[')[1].Split(']')[0].ToString();
