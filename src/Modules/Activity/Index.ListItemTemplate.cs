@@ -7,11 +7,11 @@ namespace DALVANIX.Modules.Activity
 {
     public partial class Index : ContentPage
     {
-        private sealed partial class mr
+        private sealed partial class ListItemTemplate
         {
             private readonly object[] parentValues;
 
-            internal mr(params object[] parentValues)
+            internal ListItemTemplate(params object[] parentValues)
             {
                 this.parentValues = parentValues;
             }

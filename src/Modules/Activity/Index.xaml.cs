@@ -26,7 +26,7 @@ namespace DALVANIX.Modules.Activity
         {
             NavigationPage.SetHasNavigationBar(this, false);
             InitializeComponent();
-            MyListView.ItemTemplate = new DataTemplate(new mr(this).LoadDataTemplate);
+            MyListView.ItemTemplate = new DataTemplate(new ListItemTemplate(this).LoadDataTemplate);
         }
 
         /// <summary>
