@@ -18,7 +18,7 @@ namespace DALVANIX.Services
         /// <summary>
         /// Assigned only in the constructor, so one instance always talks to the same service.
         /// </summary>
-        IRestService soapService;
+        IRestService restService;
 
         /// <summary>
         /// The service is not checked for null. A null service is accepted here, and every later
@@ -27,7 +27,7 @@ namespace DALVANIX.Services
         /// </summary>
         public ServiceManager(IRestService service)
         {
-            soapService = service;
+            restService = service;
         }
 
         #region 门户接口
@@ -39,7 +39,7 @@ namespace DALVANIX.Services
         /// <returns></returns>
         public Task<ObservableCollection<Sys_Banner>> SearchBannerList(string CategoryID)
         {
-            return soapService.SearchBannerList(CategoryID);
+            return restService.SearchBannerList(CategoryID);
         }
 
         /// <summary>
@@ -50,7 +50,7 @@ namespace DALVANIX.Services
         {
             // Returns the raw version string from the service. Any comparison with the installed
             // version happens elsewhere.
-            return soapService.GetLastVersion();
+            return restService.GetLastVersion();
         }
 
         #endregion
@@ -65,7 +65,7 @@ namespace DALVANIX.Services
         public Task<ReturnMessage> SMSCode(string telephone)
         {
             // The telephone number is forwarded without format checks.
-            return soapService.SMSCode(telephone);
+            return restService.SMSCode(telephone);
         }
 
         /// <summary>
@@ -78,7 +78,7 @@ namespace DALVANIX.Services
         public Task<ReturnMessage> FindPwd(string LoginID, string LoginPwd, string Code)
         {
             // The new password is forwarded as given, with no hashing or checks in this layer.
-            return soapService.FindPwd(LoginID, LoginPwd, Code);
+            return restService.FindPwd(LoginID, LoginPwd, Code);
         }
 
         /// <summary>
@@ -89,7 +89,7 @@ namespace DALVANIX.Services
         /// <returns>登录结果</returns>
         public Task<ReturnMessage> Login(string LoginID, string LoginPwd)
         {
-            return soapService.Login(LoginID, LoginPwd);
+            return restService.Login(LoginID, LoginPwd);
         }
 
         /// <summary>
@@ -102,7 +102,7 @@ namespace DALVANIX.Services
         public Task<ReturnMessage> Register(string LoginID, string LoginPwd, string address, string cardid, string name, string Code)
         {
             // Argument order after the password is address, cardid, name, code, all strings.
-            return soapService.Register(LoginID, LoginPwd, address, cardid,name, Code);
+            return restService.Register(LoginID, LoginPwd, address, cardid,name, Code);
         }
 
         /// <summary>
@@ -114,7 +114,7 @@ namespace DALVANIX.Services
         public Task<ReturnMessage> UpdatePassword(string Token, string LoginPwd)
         {
             // The new password is forwarded as given, as in FindPwd.
-            return soapService.UpdatePassword(Token, LoginPwd);
+            return restService.UpdatePassword(Token, LoginPwd);
         }
 
         /// <summary>
@@ -126,7 +126,7 @@ namespace DALVANIX.Services
         public Task<ReturnMessage> UpdateMemberInfo(string Token, Usr_Member entity)
         {
             // The whole entity is sent. Which fields the service applies is decided there.
-            return soapService.UpdateMemberInfo(Token, entity);
+            return restService.UpdateMemberInfo(Token, entity);
         }
 
         /// <summary>
@@ -141,12 +141,12 @@ namespace DALVANIX.Services
             // Arguments go in the order Token, PageSize, Page, which differs from the order of the
             // param tags above. Callers must pass the token first. PageSize and Page are not
             // range-checked here, so zero or negative values reach the service as given.
-            return soapService.SearchMyOrderList(Token, PageSize, Page);
+            return restService.SearchMyOrderList(Token, PageSize, Page);
         }
 
         public Task<Usr_Member> SearchUserEntity(string Token)
         {
-            return soapService.SearchUserEntity(Token);
+            return restService.SearchUserEntity(Token);
         }
 
         /// <summary>
@@ -158,7 +158,7 @@ namespace DALVANIX.Services
         /// <returns></returns>
         public Task<ObservableCollection<Usr_MemberCollection>> MemberCollectionList(string Token, int PageSize, int Page)
         {
-            return soapService.MemberCollectionList(Token, PageSize, Page);
+            return restService.MemberCollectionList(Token, PageSize, Page);
         }
 
         /// <summary>
@@ -166,7 +166,7 @@ namespace DALVANIX.Services
         /// </summary>
         public Task<ReturnMessage> MemberCollectionDelete(string id)
         {
-            return soapService.MemberCollectionDelete(id);
+            return restService.MemberCollectionDelete(id);
         }
 
         /// <summary>
@@ -178,7 +178,7 @@ namespace DALVANIX.Services
         /// <returns></returns>
         public Task<ObservableCollection<Usr_Message>> MemberMessageList(string Token, int PageSize, int Page)
         {
-            return soapService.MemberMessageList(Token, PageSize, Page);
+            return restService.MemberMessageList(Token, PageSize, Page);
         }
 
         /// <summary>
@@ -189,7 +189,7 @@ namespace DALVANIX.Services
         public Task<int> MemberMessageUnRead(string Token)
         {
             // Returns the service's count directly. Nothing here changes it.
-            return soapService.MemberMessageUnRead(Token);
+            return restService.MemberMessageUnRead(Token);
         }
 
         /// <summary>
@@ -197,7 +197,7 @@ namespace DALVANIX.Services
         /// </summary>
         public Task<ReturnMessage> MemberMessageDelete(string id)
         {
-            return soapService.MemberMessageDelete(id);
+            return restService.MemberMessageDelete(id);
         }
 
         /// <summary>
@@ -209,7 +209,7 @@ namespace DALVANIX.Services
         /// <returns></returns>
         public Task<ObservableCollection<Usr_Member>> SearchMyFriendList(string Token, int PageSize, int Page)
         {
-            return soapService.SearchMyFriendList(Token, PageSize, Page);
+            return restService.SearchMyFriendList(Token, PageSize, Page);
         }
 
         /// <summary>
@@ -221,13 +221,13 @@ namespace DALVANIX.Services
         {
             // Searches by LoginID instead of a session token and has no paging, so the service
             // decides how many members come back.
-            return soapService.SearchFriendList(LoginID);
+            return restService.SearchFriendList(LoginID);
         }
         public Task<ReturnMessage> AddFriend(string Token, string MyFriendID)
         {
             // Token comes first, then the id of the member to add. Both are strings, so swapping
             // them is not caught at compile time.
-            return soapService.AddFriend(Token,  MyFriendID);
+            return restService.AddFriend(Token,  MyFriendID);
         }
         /// <summary>
         /// 处理业务人员列表
@@ -240,12 +240,12 @@ namespace DALVANIX.Services
         {
             // State is a string passed through unchanged. Its accepted values are whatever the
             // service defines.
-            return soapService.AddFriendOperate(Token, MyFriendID, State);
+            return restService.AddFriendOperate(Token, MyFriendID, State);
         }
         public Task<ReturnMessage> DeleteFriend(string Token, string MyFriendID)
         {
             // Same argument order as AddFriend: Token, then friend id.
-            return soapService.DeleteFriend(Token,MyFriendID);
+            return restService.DeleteFriend(Token,MyFriendID);
         }
         /// <summary>
         /// 个人中心搜索好友消息列表
@@ -259,18 +259,18 @@ namespace DALVANIX.Services
         {
             // The friend's id comes second, before the paging values. Swapping the two string
             // arguments still compiles, so keep this order.
-            return soapService.SearchMyFriendMessageList(Token, myFriendID, PageSize, Page);
+            return restService.SearchMyFriendMessageList(Token, myFriendID, PageSize, Page);
         }
         public Task<ObservableCollection<Usr_Message>> SearchFriendMessageListByBeginDate(string Token, string myFriendID,DateTime beginDate)
         {
             // beginDate is passed as given. Its DateTimeKind is not converted here, so any
             // local/UTC handling is left to the service.
-            return soapService.SearchFriendMessageListByBeginDate(Token, myFriendID,beginDate);
+            return restService.SearchFriendMessageListByBeginDate(Token, myFriendID,beginDate);
         }
         public Task<ReturnMessage> AddMessage(string Token, string MyFriendID, string Message)
         {
             // Message text is sent as is, with no length or empty check here.
-            return soapService.AddMessage(Token, MyFriendID, Message);
+            return restService.AddMessage(Token, MyFriendID, Message);
         }
 
 
@@ -280,7 +280,7 @@ namespace DALVANIX.Services
 
         public Task<ObservableCollection<RecommendModel>> SearchRecommendList(string Token)
         {
-            return soapService.SearchRecommendList(Token);
+            return restService.SearchRecommendList(Token);
         }
 
         #endregion
@@ -302,12 +302,12 @@ namespace DALVANIX.Services
         {
             // All filters are strings passed through unchanged, including Sort. Empty or null
             // filters are forwarded as they are.
-            return soapService.SearchActivityList(CategoryID, TypeInfo, Area, State, Sort, PageSize, Page);
+            return restService.SearchActivityList(CategoryID, TypeInfo, Area, State, Sort, PageSize, Page);
         }
 
         public Task<CMSExtend_Activity> SearchActivityEntity(string id)
         {
-            return soapService.SearchActivityEntity(id);
+            return restService.SearchActivityEntity(id);
         }
 
         #endregion
@@ -320,32 +320,32 @@ namespace DALVANIX.Services
         /// </summary>
         public Task<ObservableCollection<CMSExtend_Train>> SearchTrainList(string CategoryID, string TypeInfo, string State, int PageSize, int Page)
         {
-            return soapService.SearchTrainList(CategoryID, TypeInfo, State, PageSize, Page);
+            return restService.SearchTrainList(CategoryID, TypeInfo, State, PageSize, Page);
         }
 
         public Task<CMSExtend_Train> SearchTrainEntity(string id)
         {
-            return soapService.SearchTrainEntity(id);
+            return restService.SearchTrainEntity(id);
         }
 
         public Task<ObservableCollection<CMSExtend_TrainCollect>> SearchCollectList(string CategoryID, string State, int PageSize, int Page)
         {
-            return soapService.SearchCollectList(CategoryID, State, PageSize, Page);
+            return restService.SearchCollectList(CategoryID, State, PageSize, Page);
         }
 
         public Task<CMSExtend_TrainCollect> SearchCollectEntity(string id)
         {
-            return soapService.SearchCollectEntity(id);
+            return restService.SearchCollectEntity(id);
         }
 
         public Task<ObservableCollection<CMSExtend_Film>> SearchFilmList(string CategoryID, string TypeInfo, string State, int PageSize, int Page)
         {
-            return soapService.SearchFilmList(CategoryID, TypeInfo, State, PageSize, Page);
+            return restService.SearchFilmList(CategoryID, TypeInfo, State, PageSize, Page);
         }
 
         public Task<CMSExtend_Film> SearchFilmEntity(string id)
         {
-            return soapService.SearchFilmEntity(id);
+            return restService.SearchFilmEntity(id);
         }
 
         #endregion
@@ -363,12 +363,12 @@ namespace DALVANIX.Services
         /// <returns></returns>
         public Task<ObservableCollection<CMSExtend_Book>> SearchBookList(string CategoryID, string TypeInfo, string State, int PageSize, int Page)
         {
-            return soapService.SearchBookList(CategoryID, TypeInfo, State, PageSize, Page);
+            return restService.SearchBookList(CategoryID, TypeInfo, State, PageSize, Page);
         }
 
         public Task<CMSExtend_Book> SearchBookEntity(string id)
         {
-            return soapService.SearchBookEntity(id);
+            return restService.SearchBookEntity(id);
         }
 
         /// <summary>
@@ -382,19 +382,19 @@ namespace DALVANIX.Services
         {
             // Title is forwarded as given. The param tags above do not list it, but it sits
             // between SearchType and PageSize.
-            return soapService.SearchWXFWList(SearchType, Title, PageSize, Page);
+            return restService.SearchWXFWList(SearchType, Title, PageSize, Page);
         }
 
         public Task<ObservableCollection<CMSExtend_BookExtend.BookEntityDetail>> SearchWXFWEntity(string id, string title)
         {
             // Returns a collection rather than a single entity, so callers get a list even for one
             // id.
-            return soapService.SearchWXFWEntity(id, title);
+            return restService.SearchWXFWEntity(id, title);
         }
 
         public Task<ObservableCollection<CMS_Content>> SearchInformationList(int PageSize, int Page)
         {
-            return soapService.SearchInformationList(PageSize, Page);
+            return restService.SearchInformationList(PageSize, Page);
         }
 
         /// <summary>
@@ -405,7 +405,7 @@ namespace DALVANIX.Services
         /// <returns></returns>
         public Task<ObservableCollection<CMS_Content>> SearchDossierList(int PageSize, int Page)
         {
-            return soapService.SearchDossierList(PageSize, Page);
+            return restService.SearchDossierList(PageSize, Page);
         }
 
         #endregion
@@ -415,12 +415,12 @@ namespace DALVANIX.Services
         public Task<ObservableCollection<CMSExtend_Heritage>> SearchHeritageList(string Level, string TypeInfo, string State, int PageSize, int Page)
         {
             // The first filter is Level, not CategoryID as in the other list searches.
-            return soapService.SearchHeritageList(Level, TypeInfo, State, PageSize, Page);
+            return restService.SearchHeritageList(Level, TypeInfo, State, PageSize, Page);
         }
 
         public Task<CMSExtend_Heritage> SearchHeritageEntity(string id)
         {
-            return soapService.SearchHeritageEntity(id);
+            return restService.SearchHeritageEntity(id);
         }
 
         #endregion
@@ -437,12 +437,12 @@ namespace DALVANIX.Services
         public Task<ObservableCollection<CMSExtend_Stadium>> SearchStadiumList(string CategoryID, string TypeInfo, int PageSize, int Page)
         {
             // No State filter, unlike most other list searches in this class.
-            return soapService.SearchStadiumList(CategoryID, TypeInfo, PageSize, Page);
+            return restService.SearchStadiumList(CategoryID, TypeInfo, PageSize, Page);
         }
 
         public Task<CMSExtend_Stadium> SearchStadiumEntity(string id)
         {
-            return soapService.SearchStadiumEntity(id);
+            return restService.SearchStadiumEntity(id);
         }
 
         #endregion
@@ -452,12 +452,12 @@ namespace DALVANIX.Services
         public Task<ObservableCollection<Usr_MemberWorks>> MemberWorkList(string TypeInfo, string Trade, int PageSize, int Page)
         {
             // Filters are TypeInfo and Trade; there is no CategoryID.
-            return soapService.MemberWorkList(TypeInfo, Trade, PageSize, Page);
+            return restService.MemberWorkList(TypeInfo, Trade, PageSize, Page);
         }
 
         public Task<Usr_MemberWorks> MemberWorkEntity(string id)
         {
-            return soapService.MemberWorkEntity(id);
+            return restService.MemberWorkEntity(id);
         }
 
 
@@ -474,18 +474,18 @@ namespace DALVANIX.Services
         /// <returns></returns>
         public Task<ObservableCollection<CMS_Content>> SearchContentList(string CategoryID, int PageSize, int Page)
         {
-            return soapService.SearchContentList(CategoryID, PageSize, Page);
+            return restService.SearchContentList(CategoryID, PageSize, Page);
         }
 
         public Task<ObservableCollection<CMS_Content>> SearchContentListOrderBySortID(string CategoryID, int PageSize, int Page)
         {
             // Same arguments as SearchContentList. Only the service call differs.
-            return soapService.SearchContentListOrderBySortID(CategoryID, PageSize, Page);
+            return restService.SearchContentListOrderBySortID(CategoryID, PageSize, Page);
         }
 
         public Task<CMS_Content> SearchContentEntity(string id)
         {
-            return soapService.SearchContentEntity(id);
+            return restService.SearchContentEntity(id);
         }
 
         #endregion
@@ -501,7 +501,7 @@ namespace DALVANIX.Services
         {
             // module comes before id. No Token is sent, so the call carries no member identity
             // from this layer.
-            return soapService.Zan(module, id);
+            return restService.Zan(module, id);
         }
 
         /// <summary>
@@ -512,7 +512,7 @@ namespace DALVANIX.Services
         public Task<ReturnMessage> Cai(string module, string id)
         {
             // Same argument order as Zan, and likewise sends no Token.
-            return soapService.Cai(module, id);
+            return restService.Cai(module, id);
         }
 
         /// <summary>
@@ -524,7 +524,7 @@ namespace DALVANIX.Services
         {
             // Arguments go in this order: Token, module, CategoryID, then the item id, then title,
             // image and url. These are all strings, so a wrong order still compiles.
-            return soapService.Shoucang(Token, module, CategoryID, id, MemberCollectionTitle, MemberCollectionImage, MemberCollectionUrl);
+            return restService.Shoucang(Token, module, CategoryID, id, MemberCollectionTitle, MemberCollectionImage, MemberCollectionUrl);
         }
 
         /// <summary>
@@ -537,7 +537,7 @@ namespace DALVANIX.Services
             // OrderBeginTime is a string passed through unparsed, so its format must be what the
             // service expects. The order after id is title, image, begin time, url, and it differs
             // from Shoucang by the extra begin time before the url.
-            return soapService.Order(Token, module, CategoryID, id, OrderTitle, OrderImage, OrderBeginTime, OrderUrl);
+            return restService.Order(Token, module, CategoryID, id, OrderTitle, OrderImage, OrderBeginTime, OrderUrl);
         }
 
         /// <summary>
@@ -549,7 +549,7 @@ namespace DALVANIX.Services
         public Task<ReturnMessage> DeleteMyOrder(string Token, string id)
         {
             // id is the booking id, not the id of the booked content.
-            return soapService.DeleteMyOrder(Token, id);
+            return restService.DeleteMyOrder(Token, id);
         }
 
         /// <summary>
@@ -560,7 +560,7 @@ namespace DALVANIX.Services
         {
             // TableObject and InstanceObject are forwarded unchanged. CommentList takes the same
             // InstanceObject value to read these comments back.
-            return soapService.Comment(Token, CategoryID, CategoryType, TableObject, InstanceObject, CommentContent);
+            return restService.Comment(Token, CategoryID, CategoryType, TableObject, InstanceObject, CommentContent);
         }
 
         /// <summary>
@@ -571,7 +571,7 @@ namespace DALVANIX.Services
         public Task<ObservableCollection<CMS_Comment>> CommentList(string InstanceObject, int PageSize, int Page)
         {
             // No Token is sent, so listing comments needs no session.
-            return soapService.CommentList(InstanceObject, PageSize, Page);
+            return restService.CommentList(InstanceObject, PageSize, Page);
         }
 
         #endregion
