@@ -349,7 +349,7 @@ namespace DALVANIX.Modules.Activity
                     string id = parameter as string;
 
                     // Back only pops the page. Its task is not awaited.
-                    if (parameter as string == "btn_back")
+                    if (id == "btn_back")
                     {
                         page.Navigation.PopAsync();
                     }

@@ -33,7 +33,7 @@ namespace DALVANIX.Modules.Activity
 
                 // Only the exact strings "btn_back" and "btn_navigation" act; any other or
                 // non-string parameter does nothing.
-                if ((parameter as string) == "btn_back")
+                if (str == "btn_back")
                 {
                     page.Navigation.PopAsync();
                 }

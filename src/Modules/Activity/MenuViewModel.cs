@@ -27,7 +27,7 @@ namespace DALVANIX.Modules.Activity
                 var name = parameter as string;
                 // The back button pops the page; any other parameter falls through to the next
                 // check, so the two branches are independent.
-                if (parameter as string == "btn_back")
+                if (name == "btn_back")
                 {
                     page.Navigation.PopAsync();
                 }

@@ -23,7 +23,7 @@ namespace DALVANIX.Modules.UserCenter
             ClickCommand = new Command(parameter =>
             {
                 string str = parameter as string;
-                if (parameter as string == "uc_jbzl")
+                if (str == "uc_jbzl")
                 {
                     page.Navigation.PushAsync(new UserCenter.MyInfo());
                 }

@@ -16,7 +16,7 @@ namespace DALVANIX.Modules.UserCenter
                 string str = parameter as string;
                 // Each button binds its name as CommandParameter; a non-string or unmatched
                 // parameter falls through every branch and does nothing.
-                if ((parameter as string) == "btn_back")
+                if (str == "btn_back")
                 {
                     // PopAsync and PushAsync are not awaited, so the command returns before
                     // navigation finishes.

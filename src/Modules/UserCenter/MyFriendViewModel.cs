@@ -21,7 +21,7 @@ namespace DALVANIX.Modules.UserCenter
             ClickCommand = new Command(parameter => 
             {
                 var str = parameter as string;
-                if (parameter as string == "btn_back")
+                if (str == "btn_back")
                     page.Navigation.PopAsync();
                 if(str== "btn_add")
                     page.Navigation.PushAsync(new SearchFriend(""));

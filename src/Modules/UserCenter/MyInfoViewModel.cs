@@ -20,7 +20,7 @@ namespace DALVANIX.Modules.UserCenter
                 // Non-string parameters become null and match neither button, so the tap does
                 // nothing.
                 var s = parameter as string;
-                if (parameter as string == "btn_back")
+                if (s == "btn_back")
                 {
                     // Navigation calls are not awaited, so the command returns before the page
                     // transition finishes.

@@ -15,7 +15,7 @@ namespace DALVANIX.Modules.UserCenter
                 // A non-string parameter becomes null here, so it matches neither button and the
                 // command does nothing.
                 string parameterStr = parameter as string;
-                if (parameter as string == "btn_back")
+                if (parameterStr == "btn_back")
                 {
                     // The navigation tasks are not awaited, so any failure goes unobserved.
                     page.Navigation.PopAsync();

@@ -16,7 +16,7 @@ namespace DALVANIX.Modules.UserCenter
             // "btn_index" pushes a new main page.
             ClickCommand = new Xamarin.Forms.Command((parameter) => {
                 string sParameter = parameter as string;
-                if (parameter as string == "btn_back")
+                if (sParameter == "btn_back")
                     page.Navigation.PopAsync();
                 if (sParameter == "btn_index")
                     page.Navigation.PushAsync(new Modules.Index());
