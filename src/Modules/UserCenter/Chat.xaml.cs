@@ -203,7 +203,7 @@ namespace DALVANIX.Modules.UserCenter
                             var lbl_time = new Label()
                             {
                                 Margin = new Thickness(0, 2, 0, 5),
-                                Text = DateTime.Parse(message.CreateDate.ToString()).ToString("yyyy-MM-dd HH:mm:ss"),
+                                Text = message.CreateDate.ToString("yyyy-MM-dd HH:mm:ss"),
                                 TextColor = Color.Black,
                                 FontSize = 11,
                             };
@@ -236,7 +236,7 @@ namespace DALVANIX.Modules.UserCenter
                             {
                                 // Captures this bubble's view and message so a tap deletes exactly
                                 // that item.
-                                ToDo(stack, view, message);
+                                DeleteMessage(stack, view, message);
                             };
                             view.GestureRecognizers.Add(GetTap);
 
@@ -285,7 +285,7 @@ namespace DALVANIX.Modules.UserCenter
                             var lbl_time = new Label()
                             {
                                 Margin = new Thickness(0, 2, 0, 5),
-                                Text = DateTime.Parse(message.CreateDate.ToString()).ToString("yyyy-MM-dd HH:mm:ss"),
+                                Text = message.CreateDate.ToString("yyyy-MM-dd HH:mm:ss"),
                                 TextColor = Color.White,
                                 FontSize = 11,
                             };
@@ -312,18 +312,18 @@ namespace DALVANIX.Modules.UserCenter
             }
         }
 
-        async void ToDo(StackLayout _stack, StackLayout _view,Usr_Message message)
+        async void DeleteMessage(StackLayout _stack, StackLayout _view,Usr_Message message)
         {
             // Deletion needs an explicit confirmation; cancelling leaves both server and screen
             // unchanged.
             var boolAnswer = await DisplayAlert("操作提示", "您确定要删除此消息吗！", "确定", "取消");
             if (boolAnswer)
             {
-                var Return = await App.ServiceManager.MemberMessageDelete(message.MessageID);
+                var result = await App.ServiceManager.MemberMessageDelete(message.MessageID);
                 LoadControl.IsRunning = false;
-                if (Return.IsSuccess)
+                if (result.IsSuccess)
                 {
-                    DependencyService.Get<IToast>().ShortAlert(Return.Message);
+                    DependencyService.Get<IToast>().ShortAlert(result.Message);
                     // Removes the bubble from the screen only after the server reports success;
                     // LoadMessageList still holds the message, so it will not be re-added by later
                     // polls.
@@ -331,7 +331,7 @@ namespace DALVANIX.Modules.UserCenter
                 }
                 else
                 {
-                    DependencyService.Get<IToast>().ShortAlert(Return.Message);
+                    DependencyService.Get<IToast>().ShortAlert(result.Message);
                 }
             }
         }

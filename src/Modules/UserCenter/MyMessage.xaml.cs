@@ -28,7 +28,6 @@ namespace DALVANIX.Modules.UserCenter
             if (e.Item == null)
                 return;
             // Clearing the selection removes the highlight and lets the same row be tapped again.
-            var obj = (sender as ListView).SelectedItem;
             (sender as ListView).SelectedItem = null;
         }
         private async void LoadData()
@@ -37,28 +36,28 @@ namespace DALVANIX.Modules.UserCenter
             PageIndex = 1;
             LoadControl.IsRunning = true;
             MessageList = await App.ServiceManager.MemberMessageList(App.Token, PageSize, PageIndex);
-            foreach (var mesage in MessageList)
+            foreach (var message in MessageList)
             {
-                var MessageContent = mesage.MessageContent;
+                var MessageContent = message.MessageContent;
                 try
                 {
                     // Text between the first '[' and the following ']' is removed along with the
                     // brackets, so "abc[XY]def" becomes "abcdef" and "abc[]def" becomes "abcdef".
                     // With no '[' the index 1 lookup throws and the catch keeps the text unchanged;
                     // a null MessageContent also throws and stays null.
-                    var str = mesage.MessageContent.Split('[')[1].Split(']')[0].ToString();
+                    var str = message.MessageContent.Split('[')[1].Split(']')[0];
                     if(str != "")
                     {
-                        MessageContent = mesage.MessageContent.Replace("[" + str + "]", "");
+                        MessageContent = message.MessageContent.Replace("[" + str + "]", "");
                     }
                     MessageContent = MessageContent.Replace("[", "").Replace("]", "");
                 }
                 catch
                 {
-                    MessageContent = mesage.MessageContent;
+                    MessageContent = message.MessageContent;
                 }
 
-                mesage.MessageContent = MessageContent;
+                message.MessageContent = MessageContent;
             }
             MyListView.ItemsSource = MessageList;
             LoadControl.IsRunning = false;
@@ -136,25 +135,25 @@ namespace DALVANIX.Modules.UserCenter
                     ObservableCollection<Usr_Message> newMessageList = await App.ServiceManager.MemberMessageList(App.Token, PageSize, newPageIndex);
                     if (newMessageList.Count > 0) //添加结果集
                     {
-                        foreach (var mesage in newMessageList)
+                        foreach (var message in newMessageList)
                         {
-                            var MessageContent = mesage.MessageContent;
+                            var MessageContent = message.MessageContent;
                             try
                             {
-                                var str = mesage.MessageContent.Split('[')[1].Split(']')[0].ToString();
+                                var str = message.MessageContent.Split('[')[1].Split(']')[0];
                                 if (str != "")
                                 {
-                                    MessageContent = mesage.MessageContent.Replace("[" + str + "]", "");
+                                    MessageContent = message.MessageContent.Replace("[" + str + "]", "");
                                 }
                                 MessageContent = MessageContent.Replace("[", "").Replace("]", "");
                             }
                             catch
                             {
-                                MessageContent = mesage.MessageContent;
+                                MessageContent = message.MessageContent;
                             }
 
-                            mesage.MessageContent = MessageContent;
-                            MessageList.Add(mesage);
+                            message.MessageContent = MessageContent;
+                            MessageList.Add(message);
                         }
                         // The page counter advances only when the fetch returned rows, so an empty
                         // page does not move it forward.
