@@ -100,13 +100,12 @@ namespace DALVANIX.Modules.UserCenter
                 return;
             }
 
-            var inity = new Models.Usr_Member();                    
-            inity.MemberAddress = txt_address.Text;
-            // Parsing again is safe because TryParse above already accepted this text.
-            inity.MemberAge = int.Parse(txt_age.Text);
-            inity.MemberCardID = txt_card.Text;
-            inity.MemberName = txt_name.Text;
-            inity.MemberSign = txt_sign.Text;
+            var entity = new Models.Usr_Member();                    
+            entity.MemberAddress = txt_address.Text;
+            entity.MemberAge = age;
+            entity.MemberCardID = txt_card.Text;
+            entity.MemberName = txt_name.Text;
+            entity.MemberSign = txt_sign.Text;
             var index = txt_sex.SelectedIndex;
             // With nothing picked (index -1), sex defaults to "男", matching the picker title.
             string sex = "男";
@@ -114,9 +113,9 @@ namespace DALVANIX.Modules.UserCenter
             {
                 sex = txt_sex.Items[index];
             }
-            inity.MemberSex = sex;
+            entity.MemberSex = sex;
 
-            var md = await App.ServiceManager.UpdateMemberInfo(App.Token,inity);
+            var md = await App.ServiceManager.UpdateMemberInfo(App.Token,entity);
             if (md.IsSuccess)
             {
                 // The success toast is shown after navigating to Index; a failure keeps the user
