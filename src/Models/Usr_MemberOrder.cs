@@ -4,7 +4,7 @@ namespace DALVANIX.Models
 {
     /// <summary>
     /// Booking record for one member, as returned by SearchMyOrderList. The fields through
-    /// CreateDate come from the service; YZInfo, TextColor, CanCancle and ShowYZM hold display
+    /// CreateDate come from the service; YZInfo, TextColor, CanCancel and ShowYZM hold display
     /// state for the order list.
     /// </summary>
     public class Usr_MemberOrder
@@ -45,7 +45,7 @@ namespace DALVANIX.Models
         /// model.
         /// </summary>
         public Color TextColor { get; set; }
-        public bool CanCancle { get; set; }
+        public bool CanCancel { get; set; }
         public bool ShowYZM { get; set; }
     }
 

@@ -94,19 +94,19 @@ namespace DALVANIX.Modules.UserCenter
             {
                 d.TextColor = Color.Orange;
                 d.ShowYZM = false;
-                d.CanCancle = true;
+                d.CanCancel = true;
             }
             else if (d.OrderState == "已通过审核")//已过审核，用绿色显示，可以显示验证码
             {
                 d.TextColor = Color.Green;
                 d.ShowYZM = true;
-                d.CanCancle = false;
+                d.CanCancel = false;
             }
             else
             {
                 d.TextColor = Color.Black;
                 d.ShowYZM = false;
-                d.CanCancle = false;
+                d.CanCancel = false;
             }
             d.OrderImage = Helper.ImageHelper.GetSmallImage(d.OrderImage);
         }
@@ -212,39 +212,39 @@ namespace DALVANIX.Modules.UserCenter
 			}
 		}
 
-		public async void CancleOrder(string id)
+		public async void CancelOrder(string id)
         {
             var answer = await DisplayAlert("取消预约", "您确定要取消预约操作吗？", "确定", "取消");
             if (answer)
             {
                 LoadControl.IsRunning = true;
-                var entitys = await App.ServiceManager.DeleteMyOrder(App.Token, id);
+                var result = await App.ServiceManager.DeleteMyOrder(App.Token, id);
                 LoadControl.IsRunning = false;
-                if (entitys.IsSuccess)
+                if (result.IsSuccess)
                 {
                     // Server codes: "1", "-1" and "-2" reload the list because the state changed;
                     // "-3" (outside the cancel window) and "-4" (too many cancellations in the
                     // last month) leave it unchanged.
-                    if (entitys.Message == "1")
+                    if (result.Message == "1")
                     {
                         DependencyService.Get<Extended.IToast>().ShortAlert("预约取消成功！");
                         LoadData();
                     }
-                    else if (entitys.Message == "-1")
+                    else if (result.Message == "-1")
                     {
                         DependencyService.Get<Extended.IToast>().ShortAlert("该预约已取消过，不用重复取消！");
                         LoadData();
                     }
-                    else if (entitys.Message == "-2")
+                    else if (result.Message == "-2")
                     {
                         DependencyService.Get<Extended.IToast>().ShortAlert("该预约已被管理员处理！请重新查看预约最新状态！");
                         LoadData();
                     }
-                    else if (entitys.Message == "-3")
+                    else if (result.Message == "-3")
                     {
                         DependencyService.Get<Extended.IToast>().ShortAlert("该预约不在取消预约允许时间范围内，不能进行取消操作！");
                     }
-                    else if (entitys.Message == "-4")
+                    else if (result.Message == "-4")
                     {
                         DependencyService.Get<Extended.IToast>().ShortAlert("您最近1个月预约取消次数超过系统允许的次数，不能进行取消操作！");
                     }
@@ -255,7 +255,7 @@ namespace DALVANIX.Modules.UserCenter
                 }
 				else
 				{
-                    DependencyService.Get<Extended.IToast>().ShortAlert("注意：预约取消操作失败！" + entitys.Message);
+                    DependencyService.Get<Extended.IToast>().ShortAlert("注意：预约取消操作失败！" + result.Message);
                 }
 
             }  

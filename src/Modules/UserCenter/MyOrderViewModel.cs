@@ -13,7 +13,7 @@ namespace DALVANIX.Modules.UserCenter
         public ICommand LoadMoreCommand { get; set; }
 
         public Command ClickCommand { get; set; }
-        public Command CancleCommand { get; set; }
+        public Command CancelCommand { get; set; }
         public Command YZMCommand { get; set; }
 
         /// <summary>
@@ -32,20 +32,20 @@ namespace DALVANIX.Modules.UserCenter
                     page.Navigation.PopAsync();
                 }
             });
-            this.CancleCommand = new Command(parameter =>
+            this.CancelCommand = new Command(parameter =>
             {
                // Expects the bound Usr_MemberOrder as the command parameter; only its OrderID is
                // passed on.
                var  item = parameter as Usr_MemberOrder;
 
-                page.CancleOrder(item.OrderID);
+                page.CancelOrder(item.OrderID);
             });
             this.YZMCommand = new Command(parameter =>
             {
                 var item = parameter as Usr_MemberOrder;
 
                 // Shows the order's OrderYZM in a pop-up titled 验证码 with a 确定 button.
-                page.DisplayAlert("验证码",item.OrderYZM,"确定"); ;
+                page.DisplayAlert("验证码",item.OrderYZM,"确定");
             });
         }
 
