@@ -13,7 +13,7 @@ namespace DALVANIX.Modules.UserCenter
     public partial class MyCollection : ContentPage
     {
         MyCollectionViewModel _vm;
-        public ObservableCollection<Usr_MemberCollection> MessageList { get; set; }
+        public ObservableCollection<Usr_MemberCollection> CollectionList { get; set; }
         public int PageSize = 20;
         public int PageIndex = 1;
 
@@ -56,27 +56,27 @@ namespace DALVANIX.Modules.UserCenter
 
         private async void LoadData()
         {
-            // Every refresh restarts at page 1 and replaces MessageList with a new collection, so
+            // Every refresh restarts at page 1 and replaces CollectionList with a new collection, so
             // rows loaded earlier by paging are dropped.
             PageIndex = 1;
             LoadControl.IsRunning = true;
-            MessageList = await App.ServiceManager.MemberCollectionList(App.Token, PageSize, PageIndex);
-            foreach (Usr_MemberCollection m in MessageList)
+            CollectionList = await App.ServiceManager.MemberCollectionList(App.Token, PageSize, PageIndex);
+            foreach (Usr_MemberCollection m in CollectionList)
             {
                 // Thumbnails are swapped for the small image variant before binding, which keeps
                 // 170-high rows light.
                 m.MemberCollectionImage = DALVANIX.Helper.ImageHelper.GetSmallImage(m.MemberCollectionImage);
             }
             // ItemsSource is set in code, overriding the XAML binding, so the list shows
-            // MessageList rather than anything from the view model.
-            MyListView.ItemsSource = MessageList;
+            // CollectionList rather than anything from the view model.
+            MyListView.ItemsSource = CollectionList;
             LoadControl.IsRunning = false;
         }
 
         protected override async void OnAppearing()
         {
             base.OnAppearing();
-            if (MessageList == null)
+            if (CollectionList == null)
             {
                 // Loads only on the first appearance; returning from a detail page keeps the
                 // current list and scroll position. The delay runs off the UI thread, so the load
@@ -101,13 +101,12 @@ namespace DALVANIX.Modules.UserCenter
             LoadData();
         }
 
-        #region  undo
         public void LastAppear(object sender, ItemVisibilityEventArgs e)
         {
-            if (MessageList.Last().Equals(e.Item))
+            if (CollectionList.Last().Equals(e.Item))
             {
                 //最后一项的时候获取数据。
-                if (MessageList.Count < PageIndex * PageSize)
+                if (CollectionList.Count < PageIndex * PageSize)
                 {
                     if (PageIndex != 1)
                         DependencyService.Get<IToast>().ShortAlert("没有更多数据");
@@ -127,7 +126,7 @@ namespace DALVANIX.Modules.UserCenter
             {
                 // Repeats the end-of-data check because LoadMoreData is public and can be called
                 // outside LastAppear.
-                if (MessageList.Count < PageIndex * PageSize)
+                if (CollectionList.Count < PageIndex * PageSize)
                 {
                     if (PageIndex != 1)
                         DependencyService.Get<IToast>().ShortAlert("没有更多数据");
@@ -136,20 +135,20 @@ namespace DALVANIX.Modules.UserCenter
                 {
                     LoadControl.IsRunning = true;
                     int i = this.PageIndex + 1;
-                    ObservableCollection<Usr_MemberCollection> box = await App.ServiceManager.MemberCollectionList(App.Token, PageSize, i);
+                    ObservableCollection<Usr_MemberCollection> newList = await App.ServiceManager.MemberCollectionList(App.Token, PageSize, i);
 
-                    if (box.Count > 0)
+                    if (newList.Count > 0)
                     {
-                        foreach (Usr_MemberCollection m in box)
+                        foreach (Usr_MemberCollection m in newList)
                         {
                             m.MemberCollectionImage = DALVANIX.Helper.ImageHelper.GetSmallImage(m.MemberCollectionImage);
-                            MessageList.Add(m);
+                            CollectionList.Add(m);
                         }
                         // PageIndex advances only when rows came back, so an empty page leaves it
-                        // unchanged and MessageList.Count stays below PageIndex * PageSize.
+                        // unchanged and CollectionList.Count stays below PageIndex * PageSize.
                         PageIndex++;
                     }
-                    MyListView.ItemsSource = MessageList;
+                    MyListView.ItemsSource = CollectionList;
                     LoadControl.IsRunning = false;
                 }
             }
@@ -160,6 +159,5 @@ namespace DALVANIX.Modules.UserCenter
                 // PageIndex stays, so the next scroll asks for the failed page again.
             }
         }
-        #endregion
     }
 }
