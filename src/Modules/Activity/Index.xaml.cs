@@ -67,14 +67,13 @@ namespace DALVANIX.Modules.Activity
         }
 
         /// <summary>
-        /// Always restarts from page 1 and replaces the whole list. The first request asks for 20
-        /// rows, which matches the default PageSize, so the paging checks below line up.
+        /// Always restarts from page 1 and replaces the whole list.
         /// </summary>
         private async void LoadData()
         {
             PageIndex = 1;
             LoadControl.IsRunning = true;
-            ActivityList = await App.ServiceManager.SearchActivityList("", "", "", "预告中", "", 20, 1) ?? new ObservableCollection<CMSExtend_Activity>();
+            ActivityList = await App.ServiceManager.SearchActivityList("", "", "", "预告中", "", PageSize, PageIndex) ?? new ObservableCollection<CMSExtend_Activity>();
             foreach (var item in ActivityList)
             {
                 string state = "";
@@ -127,7 +126,6 @@ namespace DALVANIX.Modules.Activity
                 }
                 item.Color = color;
                 item.State = state;
-                item.ActivityTitle = item.ActivityTitle;
                 item.ActivityImageUrl = ImageHelper.GetSmallImage(item.ActivityImageUrl);
             }
             this.MyListView.ItemsSource = ActivityList;
@@ -265,7 +263,6 @@ namespace DALVANIX.Modules.Activity
                             }
                             item.Color = color;
                             item.State = state;
-                            item.ActivityTitle = item.ActivityTitle;
                             item.ActivityImageUrl = ImageHelper.GetSmallImage(item.ActivityImageUrl);
                             ActivityList.Add(item);
                         }

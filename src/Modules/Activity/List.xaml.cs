@@ -139,7 +139,6 @@ namespace DALVANIX.Modules.Activity
 
                     item.Color = Color;
                     item.State = State;
-                    item.ActivityTitle = item.ActivityTitle;
                     // Swaps the image address for its small version before binding, since each row
                     // shows only a thumbnail.
                     item.ActivityImageUrl = DALVANIX.Helper.ImageHelper.GetSmallImage(item.ActivityImageUrl);
@@ -237,10 +236,10 @@ namespace DALVANIX.Modules.Activity
                         LoadControl.IsRunning = true;
                         // The next page is requested as PageIndex + 1 and PageIndex is raised only
                         // after rows arrive, so an empty page leaves the index unchanged.
-                        var cl = await App.ServiceManager.SearchActivityList(CategoryID, Type, Area, State, Sort, PageSize, PageIndex + 1);
-                        if (cl.Count > 0)
+                        var newList = await App.ServiceManager.SearchActivityList(CategoryID, Type, Area, State, Sort, PageSize, PageIndex + 1);
+                        if (newList.Count > 0)
                         {
-                            foreach (var item in cl)
+                            foreach (var item in newList)
                             {
                                 string State = "";
                                 string Color = "";
@@ -291,7 +290,6 @@ namespace DALVANIX.Modules.Activity
 
                                 item.Color = Color;
                                 item.State = State;
-                                item.ActivityTitle = item.ActivityTitle;
                                 item.ActivityImageUrl = DALVANIX.Helper.ImageHelper.GetSmallImage(item.ActivityImageUrl);
 
                                 // New rows are appended to the same collection the list is bound
