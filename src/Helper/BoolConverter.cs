@@ -15,16 +15,7 @@ namespace DALVANIX.Helper
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            bool result = false;
-            if (bool.Parse(value.ToString()))
-            {
-                result = true;
-            }
-            if (!bool.Parse(value.ToString()))
-            {
-                result = false;
-            }
-            return result;
+            return bool.Parse(value.ToString());
         }
 
         /// <summary>
@@ -32,14 +23,7 @@ namespace DALVANIX.Helper
         /// </summary>
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            if ((bool)value)
-            {
-                return true;
-            }
-            else
-            {
-                return false;
-            }
+            return (bool)value;
         }
     }
 }

@@ -79,20 +79,20 @@ namespace DALVANIX.Modules
         {
             var ret = await App.ServiceManager.SearchBannerList("62c66c02-8d62-46e6-94b8-d96e92aecf93");
 
-            ObservableCollection<SplashModel> ta_data = new ObservableCollection<SplashModel>();
+            ObservableCollection<SplashModel> splashList = new ObservableCollection<SplashModel>();
 
-            foreach (Sys_Banner tp in ret)
+            foreach (Sys_Banner banner in ret)
             {
                 // Banners without an image are dropped, so the carousel can hold fewer items than
                 // the server returned.
-                if (!String.IsNullOrEmpty(tp.BannerImage))
+                if (!String.IsNullOrEmpty(banner.BannerImage))
                 {
                     SplashModel m = new SplashModel();
                     // SortID is copied but the list keeps the server's order; nothing here sorts
                     // by it.
-                    m.SortID = tp.SortID;
+                    m.SortID = banner.SortID;
 
-                    var uri = tp.BannerImage;
+                    var uri = banner.BannerImage;
 
                     // Both checks look anywhere in the string, not only at the start. A relative
                     // path such as "img/a.jpg" is appended to App.FileUrl, so FileUrl must end
@@ -104,15 +104,15 @@ namespace DALVANIX.Modules
 
                     // A path that does not parse leaves this banner without a picture.
                     m.Source = Uri.TryCreate(uri, UriKind.Absolute, out Uri imageUri) ? ImageSource.FromUri(imageUri) : null;
-                    m.Title = tp.Remark;
-                    m.HyperLink = tp.HyperLink;
-                    m.Introduce = tp.Introduce;
-                    ta_data.Add(m);
+                    m.Title = banner.Remark;
+                    m.HyperLink = banner.HyperLink;
+                    m.Introduce = banner.Introduce;
+                    splashList.Add(m);
                 }
             }
 
             // The carousel bound to the old value is told of the new list.
-            this.MyItemsSource = ta_data;
+            this.MyItemsSource = splashList;
             OnPropertyChanged(nameof(MyItemsSource));
         }
 

@@ -44,16 +44,16 @@ namespace DALVANIX.Modules.UserCenter
             Usr_Member item = (sender as ListView).SelectedItem as Usr_Member;
             (sender as ListView).SelectedItem = null;
             LoadControl.IsRunning = true;
-            var obj = await App.ServiceManager.AddFriend(App.Token, item.MemberID);
+            var result = await App.ServiceManager.AddFriend(App.Token, item.MemberID);
             LoadControl.IsRunning = false;
-            if (obj.IsSuccess)
+            if (result.IsSuccess)
             {
-                await DisplayAlert("提示", obj.Message, "确定");
+                await DisplayAlert("提示", result.Message, "确定");
                 await Navigation.PushAsync(new MyFriend());
             }
             else
             {
-                await DisplayAlert("提示", obj.Message, "确定");
+                await DisplayAlert("提示", result.Message, "确定");
             }
         }
 
@@ -143,10 +143,10 @@ namespace DALVANIX.Modules.UserCenter
                 else
                 {
                     LoadControl.IsRunning = true;
-                    var temp = await App.ServiceManager.SearchFriendList(SearchValue);
-                    if (temp.Count > 0)
+                    var newList = await App.ServiceManager.SearchFriendList(SearchValue);
+                    if (newList.Count > 0)
                     {
-                        foreach (var t in temp)
+                        foreach (var t in newList)
                         {
                             t.MemberPhoto = App.FileUrl + t.MemberPhoto;
                             MemberList.Add(t);
