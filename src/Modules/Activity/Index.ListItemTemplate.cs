@@ -243,7 +243,7 @@ namespace DALVANIX.Modules.Activity
                 var extension = new ImageResourceExtension { Source = resource };
                 // ProvideValue is given no service provider, so the resource path must be a full
                 // embedded-resource name that resolves without one.
-                return (ImageSource)((IMarkupExtension)extension).ProvideValue(null);
+                return (ImageSource)extension.ProvideValue(null);
             }
 
             /// <summary>
