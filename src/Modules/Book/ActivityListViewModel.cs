@@ -31,7 +31,7 @@ namespace DALVANIX.Modules.Book
 
                 // Only the strings "btn_back" and "btn_navigation" act; any other or non-string
                 // parameter does nothing.
-                if (parameter as string == "btn_back")
+                if (btnName == "btn_back")
                 {
                     _page.Navigation.PopAsync();//关闭界面
                 }

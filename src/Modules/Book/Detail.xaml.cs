@@ -283,7 +283,7 @@ namespace DALVANIX.Modules.Book
                     string clickname = parameter as string;
                     // The checks are independent ifs, not else-if, but each parameter string
                     // matches at most one branch. An unknown or non-string parameter does nothing.
-                    if ((parameter as string) == "btn_back")
+                    if (clickname == "btn_back")
                     {
                         // The PopAsync task is not awaited, so the command returns before
                         // navigation finishes.

@@ -1,11 +1,6 @@
-using System.Net.Http;
 using System.Windows.Input;
 using DALVANIX.Helper;
-using static Xamarin.Forms.Application;
 using Xamarin.Forms;
-using System.IO;
-using SysIO = System.IO;
-using SysPath = System.IO.Path;
 
 namespace DALVANIX.Modules.CMS
 {
