@@ -123,7 +123,6 @@ namespace DALVANIX.Modules.Book
                 }
                 item.Color = Color;
                 item.State = States;
-                item.ActivityTitle = item.ActivityTitle;
                 item.ActivityImageUrl = ImageHelper.GetSmallImage(item.ActivityImageUrl);
             }
             MyListView.ItemsSource = List;
@@ -244,7 +243,6 @@ namespace DALVANIX.Modules.Book
                             }
                             item.Color = Color;
                             item.State = States;
-                            item.ActivityTitle = item.ActivityTitle;
                             item.ActivityImageUrl = ImageHelper.GetSmallImage(item.ActivityImageUrl);
                             // Items are appended to the bound collection in server order, after
                             // their state and colour are set.

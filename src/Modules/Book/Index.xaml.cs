@@ -54,11 +54,10 @@ namespace DALVANIX.Modules.Book
         }
         private async void LoadData()
         {
-            // A reload always restarts paging at the first page; the request passes 20 and 1
-            // directly rather than PageSize and PageIndex.
+            // A reload always restarts paging at the first page.
             PageIndex = 1;
             LoadControl.IsRunning = true;
-            ActivityList = await App.ServiceManager.SearchActivityList("8174a48a-aed6-4f54-b08d-2beda839443e", "", "", "预告中", "", 20, 1) ?? new ObservableCollection<CMSExtend_Activity>();
+            ActivityList = await App.ServiceManager.SearchActivityList("8174a48a-aed6-4f54-b08d-2beda839443e", "", "", "预告中", "", PageSize, PageIndex) ?? new ObservableCollection<CMSExtend_Activity>();
 
             foreach (var item in ActivityList)
             {
@@ -114,7 +113,6 @@ namespace DALVANIX.Modules.Book
                 }
                 item.Color = buttonstyle;
                 item.State = labelState;
-                item.ActivityTitle = item.ActivityTitle;
                 item.ActivityImageUrl = ImageHelper.GetSmallImage(item.ActivityImageUrl);
             }
 
@@ -261,7 +259,6 @@ namespace DALVANIX.Modules.Book
                             }
                             item.Color = buttonstyle;
                             item.State = labelState;
-                            item.ActivityTitle = item.ActivityTitle;
                             item.ActivityImageUrl = ImageHelper.GetSmallImage(item.ActivityImageUrl);
                             ActivityList.Add(item);
                         }
