@@ -108,7 +108,6 @@ namespace DALVANIX.Modules.Book
                 }
                 model.Color = color;
                 model.State = state;
-                model.BookTitle = model.BookTitle;
                 model.BookImage = ImageHelper.GetSmallImage(model.BookImage);
             }
 
@@ -205,7 +204,6 @@ namespace DALVANIX.Modules.Book
                             }
                             model.Color = color;
                             model.State = state;
-                            model.BookTitle = model.BookTitle;
                             model.BookImage = ImageHelper.GetSmallImage(model.BookImage);
 
                             BookList.Add(model);

@@ -42,7 +42,6 @@ namespace DALVANIX.Modules.Book
         {
             if (e.Item == null)
                 return;
-            var myItem = ((ListView)sender).SelectedItem;
 
             //Deselect Item
             ((ListView)sender).SelectedItem = null;
@@ -111,8 +110,7 @@ namespace DALVANIX.Modules.Book
                 // loading more.
                 if (BookList.Count < PageIndex * PageSize)
                 {
-                    DependencyService.Get<IToast>().ShortAlert("没有更多数据"
-                            );
+                    DependencyService.Get<IToast>().ShortAlert("没有更多数据");
                 }
                 else
                 {
@@ -128,8 +126,7 @@ namespace DALVANIX.Modules.Book
             {
                 if (BookList.Count < PageIndex * PageSize)
                 {
-                    DependencyService.Get<IToast>().ShortAlert("没有更多数据"
-                            );
+                    DependencyService.Get<IToast>().ShortAlert("没有更多数据");
                 }
                 else
                 {
@@ -138,9 +135,7 @@ namespace DALVANIX.Modules.Book
 
 
 
-                    // PageCount is not passed on: the service is queried with the same category
-                    // arguments on every page.
-                    int PageCount = PageIndex;
+                    // The service is queried with the same category arguments on every page.
                     ObservableCollection<BookEntityDetail> _collection = await App.ServiceManager.SearchWXFWEntity(CategoryID, CategoryName);
                     if (_collection.Count > 0)
                     {
@@ -159,8 +154,7 @@ namespace DALVANIX.Modules.Book
             catch
             {
                 //发生异常提示操作失败          
-                DependencyService.Get<IToast>().ShortAlert("操作失败,请稍后重试！"
-                        );
+                DependencyService.Get<IToast>().ShortAlert("操作失败,请稍后重试！");
                 LoadControl.IsRunning = false;
                 // PageIndex stays, so the next scroll asks for the failed page again.
             }
