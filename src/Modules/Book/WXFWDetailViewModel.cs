@@ -45,7 +45,7 @@ namespace DALVANIX.Modules.Book
             {
                 // A parameter that is not a BookEntityDetail becomes null and is still passed to
                 // Order.
-                DALVANIX.Models.CMSExtend_BookExtend.BookEntityDetail book = parameter as DALVANIX.Models.CMSExtend_BookExtend.BookEntityDetail;
+                var book = parameter as BookEntityDetail;
                 page.Order(book);
             });
         }

@@ -23,8 +23,8 @@ namespace DALVANIX.Modules.Book
             // does nothing.
             ClickCommand = new Command((parameter) =>
             {
-                var id = parameter as string;
-                if (id == "btn_back")
+                var name = parameter as string;
+                if (name == "btn_back")
                 {
                     page.Navigation.PopAsync();
                 }

@@ -214,8 +214,8 @@ namespace DALVANIX.Modules.CMS
 
                 if (!string.IsNullOrEmpty(item.ReplyContent))
                 {
-                    StackLayout lef = new StackLayout();
-                    lef.HorizontalOptions = LayoutOptions.End;
+                    StackLayout leftLayout = new StackLayout();
+                    leftLayout.HorizontalOptions = LayoutOptions.End;
 
                     StackLayout leftInLayout = new StackLayout();
                     leftInLayout.Margin = new Thickness(0, 10, 0, 10);
@@ -259,8 +259,8 @@ namespace DALVANIX.Modules.CMS
                     leftInfo.Children.Add(lab_Rmessage);
 
                     leftInLayout.Children.Add(leftInfo);
-                    lef.Children.Add(leftInLayout);
-                    rightInLayout.Children.Add(lef);
+                    leftLayout.Children.Add(leftInLayout);
+                    rightInLayout.Children.Add(leftLayout);
 
                 }
 

@@ -49,9 +49,9 @@ namespace DALVANIX.Modules.CMS
 		async void Handle_ItemTapped (object sender, Xamarin.Forms.ItemTappedEventArgs e)
 		{
 			if (e.Item == null) return;
-			var listView = ((ListView)sender).SelectedItem as DALVANIX.Models.CMS_Content;
+			var item = ((ListView)sender).SelectedItem as DALVANIX.Models.CMS_Content;
 			((ListView)sender).SelectedItem = null;
-			await Navigation.PushAsync (new Detail (listView.ContentID));
+			await Navigation.PushAsync (new Detail (item.ContentID));
 		}
 
 		protected async override void OnAppearing ()

@@ -53,11 +53,11 @@ namespace DALVANIX.Modules.CMS
 
             // SelectedItem is cleared straight after reading it so the same row can be tapped
             // again.
-            var MarvelCharacters = ((ListView)sender).SelectedItem as DALVANIX.Models.CMS_Content;
+            var item = ((ListView)sender).SelectedItem as DALVANIX.Models.CMS_Content;
 
             //取消选择
             ((ListView)sender).SelectedItem = null;
-            await Navigation.PushAsync(new Detail(MarvelCharacters.ContentID));
+            await Navigation.PushAsync(new Detail(item.ContentID));
         }
 
         async void LoadData()
@@ -148,11 +148,11 @@ namespace DALVANIX.Modules.CMS
                     // reply leaves the count check unchanged and a later scroll asks for the same
                     // page again.
                     int _pageIndex = PageIndex + 1;
-                    var tem = await App.ServiceManager.SearchContentList(CategoryID, PageSize, _pageIndex);
+                    var newList = await App.ServiceManager.SearchContentList(CategoryID, PageSize, _pageIndex);
 
-                    if (tem.Count > 0)
+                    if (newList.Count > 0)
                     {
-                        foreach (var content in tem)
+                        foreach (var content in newList)
                         {
                             content.Description = StringHelper.CutString(content.Description, 150);
                             content.ImageUrl = ImageHelper.GetSmallImage(content.ImageUrl);
