@@ -140,9 +140,9 @@ namespace DALVANIX.Modules.GovPublish
         /// </summary>
         public async void LoadBanner()
         {
-            var dataProvider = await App.ServiceManager.SearchBannerList("8d807851-eb9d-41ce-a125-690d5e190207");
+            var banners = await App.ServiceManager.SearchBannerList("8d807851-eb9d-41ce-a125-690d5e190207");
             var splashs = new ObservableCollection<SplashModel>();
-            foreach (Sys_Banner splashData in dataProvider)
+            foreach (Sys_Banner splashData in banners)
             {
                 // Banners with a null or empty image are skipped, so the list may be shorter than
                 // the server result, or empty.

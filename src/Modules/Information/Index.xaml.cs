@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using System.Linq;
 using DALVANIX.Models;
 using DALVANIX.Modules.CMS;
 using DALVANIX.Extended;
@@ -164,10 +163,10 @@ namespace DALVANIX.Modules.Information
                     // The next page is fetched with a temporary index. PageIndex moves only after
                     // that page has returned items.
                     int PageIndexTemp = PageIndex + 1;
-                    var listItem = await App.ServiceManager.SearchInformationList(PageSize, PageIndexTemp);
-                    if (listItem.Count > 0)
+                    var newList = await App.ServiceManager.SearchInformationList(PageSize, PageIndexTemp);
+                    if (newList.Count > 0)
                     {
-                        foreach (var item in listItem)
+                        foreach (var item in newList)
                         {
 
                             item.ImageUrl = ImageHelper.GetSmallImage(item.ImageUrl);
