@@ -11,11 +11,11 @@ namespace DALVANIX.Modules.Train
     /// </summary>
     public partial class Index : ContentPage
     {
-        private sealed partial class fn
+        private sealed partial class ListItemTemplate
         {
             private readonly object[] parentValues;
 
-            internal fn(params object[] parentValues)
+            internal ListItemTemplate(params object[] parentValues)
             {
                 this.parentValues = parentValues;
             }

@@ -25,7 +25,7 @@ namespace DALVANIX.Modules.Train {
         public Index() {
             NavigationPage.SetHasNavigationBar(this, false);
             InitializeComponent();
-            MyListView.ItemTemplate = new DataTemplate(new fn(this).LoadDataTemplate);
+            MyListView.ItemTemplate = new DataTemplate(new ListItemTemplate(this).LoadDataTemplate);
         }
 
         bool OnTimer() {
