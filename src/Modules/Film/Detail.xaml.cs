@@ -334,7 +334,7 @@ namespace DALVANIX.Modules.Film
                 ClickCommand = new Command((parameter) =>
                 {
                     string command = parameter as string;
-                    if ((parameter as string) == "btn_back")
+                    if (command == "btn_back")
                     {
                         // The PopAsync task is not awaited, so the command returns before the page
                         // has left.

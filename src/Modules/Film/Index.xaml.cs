@@ -116,7 +116,6 @@ namespace DALVANIX.Modules.Film
 
                 item.Color = color;
                 item.State = state;
-                item.FilmName = item.FilmName;
                 item.FilmImage = ImageHelper.GetSmallImage(item.FilmImage);
 
             }
@@ -240,7 +239,6 @@ namespace DALVANIX.Modules.Film
 
                             item.Color = color;
                             item.State = state;
-                            item.FilmName = item.FilmName;
                             item.FilmImage = ImageHelper.GetSmallImage(item.FilmImage);
 
                             ContentList.Add(item);

@@ -146,7 +146,6 @@ namespace DALVANIX.Modules.Film
 
 
 
-                item.FilmName = item.FilmName;
                 // The list shows the smaller image variant, which keeps rows light at a height of
                 // 170.
                 item.FilmImage = ImageHelper.GetSmallImage(item.FilmImage);
@@ -282,7 +281,6 @@ namespace DALVANIX.Modules.Film
 
 
 
-                            item.FilmName = item.FilmName;
                             item.FilmImage = ImageHelper.GetSmallImage(item.FilmImage);
 
                             FilmList.Add(item);

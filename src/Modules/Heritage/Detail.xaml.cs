@@ -63,7 +63,7 @@ namespace DALVANIX.Modules.Heritage
                     // non-string parameter matches no branch and the tap does nothing.
                     string parameterName = parameter as string;
 
-                    if ((parameter as string) == "btn_back")
+                    if (parameterName == "btn_back")
                     {
                         page.Navigation.PopAsync(); ;
                     }

@@ -27,7 +27,7 @@ namespace DALVANIX.Modules.Heritage
             ClickCommand = new Command((parameter) => {
                 string para = parameter as string;
                 // Only "btn_back" pops the page; "btn_navigation" and any other value do nothing.
-                if (parameter as string == "btn_back")
+                if (para == "btn_back")
                 {
                     page.Navigation.PopAsync();
                 }

@@ -52,7 +52,6 @@ namespace DALVANIX.Modules.Stadium
 
             foreach(var item in StadiumList)
             {
-                item.StadiumName = item.StadiumName;
                 item.StadiumImage = DALVANIX.Helper.ImageHelper.GetSmallImage(item.StadiumImage);
                 // Prefixes are added only to non-empty fields, so missing data shows no dangling
                 // label.
@@ -153,7 +152,6 @@ namespace DALVANIX.Modules.Stadium
                     {
                         foreach (var item in list)
                         {
-                            item.StadiumName = item.StadiumName;
                             item.StadiumImage = DALVANIX.Helper.ImageHelper.GetSmallImage(item.StadiumImage);
                             if (!string.IsNullOrEmpty(item.StadiumAddress))
                             {

@@ -302,7 +302,7 @@ namespace DALVANIX.Modules.Train
                     string param = parameter as string;
                     // There is no return after this branch, so execution falls through to the
                     // remaining checks. None of them match "btn_back", so nothing else runs.
-                    if (parameter as string == "btn_back")
+                    if (param == "btn_back")
                     {
                         page.Navigation.PopAsync();
                     }

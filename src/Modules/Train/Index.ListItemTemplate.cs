@@ -230,7 +230,7 @@ namespace DALVANIX.Modules.Train
                 // Loads an embedded image by resource name through the markup extension; a null
                 // service provider is passed since no XAML context exists here.
                 var extension = new ImageResourceExtension { Source = source };
-                return ((IMarkupExtension)extension).ProvideValue(null) as ImageSource;
+                return extension.ProvideValue(null) as ImageSource;
             }
 
             /// <summary>

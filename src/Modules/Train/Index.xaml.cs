@@ -94,7 +94,6 @@ namespace DALVANIX.Modules.Train {
                 }
                 item.State = stateStr;
                 item.Color = stateColor;
-                item.TrainTitle = item.TrainTitle;
                 item.TrainImage = ImageHelper.GetSmallImage(item.TrainImage);
             }
 
@@ -206,7 +205,6 @@ namespace DALVANIX.Modules.Train {
 
                             item.State = stateStr;
                             item.Color = stateColor;
-                            item.TrainTitle = item.TrainTitle;
                             item.TrainImage = ImageHelper.GetSmallImage(item.TrainImage);
                             TrainList.Add(item);
                         }

@@ -118,7 +118,6 @@ namespace DALVANIX.Modules.Train
 
                 item.State = ButtonText;
                 item.Color = ButtonColor;
-                item.TrainTitle = item.TrainTitle;
                 // This rewrites TrainImage in place. Running it a second time on the same object
                 // would pass an already converted value back to GetSmallImage.
                 item.TrainImage = ImageHelper.GetSmallImage(item.TrainImage);
@@ -246,7 +245,6 @@ namespace DALVANIX.Modules.Train
                             }
                             item.State = ButtonText;
                             item.Color = ButtonColor;
-                            item.TrainTitle = item.TrainTitle;
                             item.TrainImage = ImageHelper.GetSmallImage(item.TrainImage);
                             TrainList.Add(item);
                         }

@@ -23,7 +23,7 @@ namespace DALVANIX.Modules.Train
             {
                 var mystr = parameter as string;
 
-                if (parameter as string == "btn_back")
+                if (mystr == "btn_back")
                 {
                     page.Navigation.PopAsync();
                 }
