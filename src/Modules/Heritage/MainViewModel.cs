@@ -96,26 +96,26 @@ namespace DALVANIX.Modules.Heritage
             // A fresh local collection is built on each load; the SplashList field is left
             // untouched.
             ObservableCollection<SplashModel> SplashList = new ObservableCollection<SplashModel>();
-            foreach (Sys_Banner cms in list)
+            foreach (Sys_Banner item in list)
             {
                 // Banners without an image are skipped entirely, so the carousel shows only
                 // entries that have a picture.
-                if (!String.IsNullOrEmpty(cms.BannerImage))
+                if (!String.IsNullOrEmpty(item.BannerImage))
                 {
-                    SplashModel banner = new SplashModel();
-                    banner.SortID = cms.SortID;
-                    string url = cms.BannerImage;
+                    SplashModel model = new SplashModel();
+                    model.SortID = item.SortID;
+                    string url = item.BannerImage;
                     // Any URL containing an http or https scheme is used as is; anything else is
                     // treated as relative and prefixed, so "upload/a.jpg" becomes App.FileUrl
                     // followed by "upload/a.jpg".
                     if (!url.Contains("http://") && !url.Contains("https://")) {
                         url = App.FileUrl + url;
                     }
-                    banner.Source = Uri.TryCreate(url, UriKind.Absolute, out Uri imageUri) ? ImageSource.FromUri(imageUri) : null;
-                    banner.Title = cms.Remark;
-                    banner.HyperLink = cms.HyperLink;
-                    banner.Introduce = cms.Introduce;
-                    SplashList.Add(banner);
+                    model.Source = Uri.TryCreate(url, UriKind.Absolute, out Uri imageUri) ? ImageSource.FromUri(imageUri) : null;
+                    model.Title = item.Remark;
+                    model.HyperLink = item.HyperLink;
+                    model.Introduce = item.Introduce;
+                    SplashList.Add(model);
                 }
             }
             // MyItemsSource is replaced in one step, only after every banner has been built.

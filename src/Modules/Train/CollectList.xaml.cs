@@ -49,9 +49,9 @@ namespace DALVANIX.Modules.Train
             if (e.Item == null)
                 return;
 
-            var _CMSExtend_TrainCollect = ((ListView)sender).SelectedItem as CMSExtend_TrainCollect;
+            var item = ((ListView)sender).SelectedItem as CMSExtend_TrainCollect;
             ((ListView)sender).SelectedItem = null;
-            await Navigation.PushAsync(new CollectDetail(_CMSExtend_TrainCollect.TrainCollectID));
+            await Navigation.PushAsync(new CollectDetail(item.TrainCollectID));
         }
 
         async void LoadData()

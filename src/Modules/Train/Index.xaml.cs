@@ -55,9 +55,7 @@ namespace DALVANIX.Modules.Train {
             // A reload starts paging again from the first page.
             PageIndex = 1;
             LoadControl.IsRunning = true;
-            // The page size passed here matches PageSize, which the paging arithmetic in
-            // LastAppear relies on.
-            TrainList = await App.ServiceManager.SearchTrainList("", "", "报名中", 20, 1) ?? new ObservableCollection<CMSExtend_Train>();
+            TrainList = await App.ServiceManager.SearchTrainList("", "", "报名中", PageSize, PageIndex) ?? new ObservableCollection<CMSExtend_Train>();
                                                         
             foreach (var item in TrainList) {
                 string stateStr = "";
