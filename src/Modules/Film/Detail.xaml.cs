@@ -230,8 +230,8 @@ namespace DALVANIX.Modules.Film
         /// </summary>
         private async void Order()
         {
-            var ret =await DisplayAlert("操作提示", "您确定进行预约操作吗？", "确定", "取消");
-            if (!ret)
+            var answer =await DisplayAlert("操作提示", "您确定进行预约操作吗？", "确定", "取消");
+            if (!answer)
             {
                 return;
             }

@@ -67,7 +67,7 @@ namespace DALVANIX.Modules.Film
 
             // The row is read from SelectedItem before it is cleared below. Clearing lets the same
             // row be tapped again.
-            var linkEvent = listView.SelectedItem as Models.CMSExtend_Film;
+            var item = listView.SelectedItem as Models.CMSExtend_Film;
 
 
 
@@ -75,7 +75,7 @@ namespace DALVANIX.Modules.Film
             ((ListView)sender).SelectedItem = null;
 
 
-            await Navigation.PushAsync(new Detail(linkEvent.FilmID));
+            await Navigation.PushAsync(new Detail(item.FilmID));
 
         }
 

@@ -171,10 +171,10 @@ namespace DALVANIX.Modules.Heritage
                 {
                     LoadControl.IsRunning = true;
                     var pageindex = this.PageIndex + 1;
-                    var q = await App.ServiceManager.SearchContentList("de108f82-820b-4001-a018-9fab36a39007", PageSize, pageindex);
-                    if (q.Count > 0)
+                    var newList = await App.ServiceManager.SearchContentList("de108f82-820b-4001-a018-9fab36a39007", PageSize, pageindex);
+                    if (newList.Count > 0)
                     {
-                        foreach (var item in q)
+                        foreach (var item in newList)
                         {
                             item.ImageUrl = Helper.ImageHelper.GetSmallImage(item.ImageUrl);
                             ContentList.Add(item);
